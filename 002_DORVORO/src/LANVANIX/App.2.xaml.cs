@@ -1,4 +1,4 @@
-namespace LANVANIX
+namespace RENRENOR
 {
     /// <summary>
     /// Dashboard card model. Only CountText can change after construction, so it is the only

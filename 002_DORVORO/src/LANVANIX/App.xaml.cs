@@ -1,7 +1,7 @@
-namespace LANVANIX;
+namespace RENRENOR;
 
-using LANVANIX.Infrastructure.Branding;
-using LANVANIX.Infrastructure.Notifications;
+using RENRENOR.Infrastructure.Branding;
+using RENRENOR.Infrastructure.Notifications;
 using Microsoft.UI.Xaml;
 using Saga.Manager.Data;
 

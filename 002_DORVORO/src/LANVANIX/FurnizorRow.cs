@@ -1,4 +1,4 @@
-namespace LANVANIX;
+namespace RENRENOR;
 
 /// <summary>
 /// Supplier record with one property per field. Text fields start as empty strings, so callers can

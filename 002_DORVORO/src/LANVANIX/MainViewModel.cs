@@ -10,13 +10,13 @@ using System.Text;
 
 using System.Threading.Tasks;
 
-using LANVANIX.Infrastructure.BankStatement;
+using RENRENOR.Infrastructure.BankStatement;
 
-using LANVANIX.Infrastructure.Notifications;
+using RENRENOR.Infrastructure.Notifications;
 
 using Windows.Storage.Pickers;
 
-namespace LANVANIX;
+namespace RENRENOR;
 
 
 

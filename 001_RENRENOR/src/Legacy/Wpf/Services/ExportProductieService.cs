@@ -200,5 +200,5 @@ public static class FirebirdClientLocator
     /// The path may be null, and it is passed unchanged to FirebirdHelper.CreateEmbedded.
     /// </summary>
     public static string? GetFbClientPath()
-        => Renrenor.Data.FirebirdEmbeddedRuntime.GetFbClientPath();
+        => Saga.Manager.Data.FirebirdEmbeddedRuntime.GetFbClientPath();
 }

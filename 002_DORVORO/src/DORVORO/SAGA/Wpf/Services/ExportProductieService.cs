@@ -7,6 +7,7 @@ using System.Linq;
 using System.Text.Json;
 using FirebirdSql.Data.FirebirdClient;
 using DORVORO.SAGA.Wpf.Models;
+using RENRENOR.Legacy.Wpf.Models;
 
 namespace DORVORO.SAGA.Wpf.Services
 {
