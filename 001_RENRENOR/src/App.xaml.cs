@@ -1,6 +1,7 @@
 /*
- * Application object whose constructor only loads the resources declared in App.xaml; no further
- * startup logic appears here.
+ * Application object; its constructor and startup are in 002_DORVORO/src/LANVANIX/App.xaml.cs.
+ * What the XAML compiler would generate is written here: Main, loading App.xaml and the type
+ * information of RENRENOR_XamlTypeInfo for the markup.
  */
 using System.Net.Sockets;
 using System.Text.Json;
@@ -12,8 +13,7 @@ using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Imaging;
 using Microsoft.UI.Xaml.Navigation;
 using Microsoft.UI.Xaml.Shapes;
-using RENRENOR.Core.Models;
-using RENRENOR.Core.Services;
+using RENRENOR.Core;
 using Windows.ApplicationModel;
 using Windows.ApplicationModel.Activation;
 using Windows.Foundation;
@@ -22,13 +22,29 @@ using Windows.UI.Core;
 
 namespace RENRENOR
 {
-    public partial class App : Application
+    public partial class App : Application, Microsoft.UI.Xaml.Markup.IXamlMetadataProvider
     {
-        public App()
+        private readonly RENRENOR_XamlTypeInfo.XamlTypeInfoProvider _typeInfo = new();
+
+        [System.STAThread]
+        private static void Main(string[] args)
         {
-            // Must run first so resources declared in markup exist before any window or page looks
-            // them up.
-            InitializeComponent();
+            WinRT.ComWrappersSupport.InitializeComWrappers();
+            Application.Start(_ =>
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(
+                    new Microsoft.UI.Dispatching.DispatcherQueueSynchronizationContext(Microsoft.UI.Dispatching.DispatcherQueue.GetForCurrentThread()));
+                new App();
+            });
         }
+
+        private void InitializeComponent()
+            => Application.LoadComponent(this, new System.Uri("ms-appx:///App.xaml"));
+
+        public Microsoft.UI.Xaml.Markup.IXamlType GetXamlType(System.Type type) => _typeInfo.GetXamlTypeByType(type);
+
+        public Microsoft.UI.Xaml.Markup.IXamlType GetXamlType(string fullName) => _typeInfo.GetXamlTypeByName(fullName);
+
+        public Microsoft.UI.Xaml.Markup.XmlnsDefinition[] GetXmlnsDefinitions() => [];
     }
 }

@@ -8,17 +8,12 @@
  */
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Renrenor.Core.Models;
-using RENRENOR.Infrastructure.Bootstrap;
-using RENRENOR.Infrastructure.Analytics;
+using RENRENOR.Core;
 using RENRENOR.Infrastructure.BankStatement;
-using RENRENOR.Infrastructure.MobileSync;
 using RENRENOR.Infrastructure.Notifications;
 using RENRENOR.Infrastructure.PaymentOrders;
-using RENRENOR.Infrastructure.Web;
-using RENRENOR.Views;
 using FirebirdSql.Data.FirebirdClient;
-using Renrenor.Data;
+using Saga.Manager.Data;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -32,7 +27,6 @@ using Windows.ApplicationModel.DataTransfer;
 using Windows.Storage;
 using Windows.Devices.Bluetooth.Advertisement;
 using Windows.Devices.Sms;
-using RENRENOR.Infrastructure.Codes;
 using Windows.Storage.Pickers;
 
 namespace RENRENOR;

@@ -19,7 +19,7 @@ using System.Runtime.InteropServices;
 using System.Runtime.Versioning;
 using System.Text.Json;
 using System.Windows.Input;
-using Renrenor.Core;
+using RENRENOR.Core;
 using RENRENOR.Infrastructure;
 using RENRENOR.Infrastructure.Backup;
 using RENRENOR.Infrastructure.BankStatement;

@@ -16,7 +16,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Threading;
 using RENRENOR.Legacy.Wpf.Services;
-using Renrenor.Data;
+using Saga.Manager.Data;
 
 namespace RENRENOR.Infrastructure.Backup;
 

@@ -15,7 +15,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
-using Renrenor.Core;
+using RENRENOR.Core;
 
 namespace RENRENOR.Infrastructure.Backup;
 

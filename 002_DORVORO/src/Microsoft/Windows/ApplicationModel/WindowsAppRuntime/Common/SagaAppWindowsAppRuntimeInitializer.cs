@@ -37,3 +37,13 @@ namespace Microsoft.Windows.Foundation.UndockedRegFreeWinRTCS
         }
     }
 }
+
+namespace Microsoft.Windows.Foundation.UndockedRegFreeWinRTCS
+{
+    internal static class NativeMethods
+    {
+        /// <summary>Loads the self-contained Windows App SDK runtime that ships beside the program.</summary>
+        [global::System.Runtime.InteropServices.DllImport("Microsoft.WindowsAppRuntime.dll", CharSet = global::System.Runtime.InteropServices.CharSet.Unicode, ExactSpelling = true)]
+        internal static extern int WindowsAppRuntime_EnsureIsLoaded();
+    }
+}

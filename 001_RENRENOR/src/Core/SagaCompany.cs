@@ -1,0 +1,6 @@
+namespace RENRENOR.Core;
+
+public sealed class SagaCompany
+{
+}
+

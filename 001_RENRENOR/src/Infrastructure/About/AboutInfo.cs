@@ -1,0 +1,6 @@
+namespace RENRENOR.Infrastructure.About;
+
+public sealed class AboutInfo
+{
+}
+

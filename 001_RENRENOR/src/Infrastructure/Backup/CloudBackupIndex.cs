@@ -1,0 +1,8 @@
+namespace RENRENOR.Infrastructure.Backup;
+
+public sealed class CloudBackupIndex
+{
+    public sealed class Entry
+    {
+    }
+}

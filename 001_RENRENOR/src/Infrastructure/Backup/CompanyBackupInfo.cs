@@ -1,0 +1,6 @@
+namespace RENRENOR.Infrastructure.Backup;
+
+public sealed class CompanyBackupInfo
+{
+}
+

@@ -1,0 +1,6 @@
+namespace RENRENOR.Infrastructure.Chat;
+
+public sealed class ChatViewModel
+{
+}
+

@@ -1,0 +1,6 @@
+namespace RENRENOR.Infrastructure.Fiscal;
+
+public sealed class BilantYearItem
+{
+}
+

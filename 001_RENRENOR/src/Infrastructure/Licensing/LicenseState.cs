@@ -1,0 +1,10 @@
+namespace RENRENOR.Infrastructure.Licensing;
+
+public sealed class LicenseState
+{
+}
+
+public sealed class LicenseInfo
+{
+}
+

@@ -1,0 +1,6 @@
+namespace RENRENOR.Infrastructure.Portfolio;
+
+public sealed class PortfolioAlert
+{
+}
+

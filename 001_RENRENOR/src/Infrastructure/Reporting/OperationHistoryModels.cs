@@ -1,0 +1,14 @@
+namespace RENRENOR.Infrastructure.Reporting;
+
+public sealed class HomeRankedItem
+{
+}
+
+public sealed class CompanyActivityRow
+{
+}
+
+public sealed class OperationFrequencyRow
+{
+}
+

@@ -1,0 +1,6 @@
+namespace RENRENOR.Infrastructure.Updates;
+
+public sealed class UpdateInfo
+{
+}
+
