@@ -15,13 +15,20 @@ namespace RENRENOR.Infrastructure.BankStatement;
 public static class BankStatementDocumentExporter
 {
     /// <summary>
-    /// Writes a ":940:" header, then two CRLF-terminated lines for each statement line: a ":61:"
-    /// movement tag and the raw description. The date pattern "yyMMddMMdd" prints the value date
-    /// followed by month and day again, both taken from the same Date.
+    /// Writes a ":940:" header, the statement reference (:20:), the account (:25:, the statement
+    /// account, else the IBAN) and the opening balance (:60F:), then two CRLF-terminated lines for
+    /// each statement line: a ":61:" movement tag and the description under ":86:", and last the
+    /// closing balance (:62F:) as opening minus debits plus credits of the lines written. The date
+    /// pattern "yyMMddMMdd" prints the value date followed by the entry date (month and day), both
+    /// taken from the same Date.
     /// </summary>
     public static string BuildMt940(BankStatementParseResult data)
     {
         StringBuilder sb = new(":940:\r\n");
+        decimal balance = data.OpeningBalance ?? 0m;
+        sb.Append(":20:").Append(string.IsNullOrWhiteSpace(data.StatementNumber) ? "NONREF" : data.StatementNumber).Append("\r\n")
+          .Append(":25:").Append(string.IsNullOrWhiteSpace(data.StatementAccount) ? data.Iban : data.StatementAccount).Append("\r\n")
+          .Append(":60F:").Append(Mt940Balance(balance, data.StatementStart ?? data.Lines.Select(l => l.Date).DefaultIfEmpty(DateTime.Today).Min(), data.Currency));
         foreach (BankStatementLine line in data.Lines)
         {
             // A line with both Debit and Credit positive is written only as a debit. A line with
@@ -32,12 +39,20 @@ public static class BankStatementDocumentExporter
               .Append(line.Date.ToString("yyMMddMMdd", CultureInfo.InvariantCulture))
               .Append(isDebit ? 'D' : 'C')
               .Append(amount.ToString("0.00", CultureInfo.InvariantCulture).Replace('.', ','))
-              .Append("NMSC\r\n")
+              .Append("NMSC\r\n:86:")
               .Append(line.Description)
               .Append("\r\n");
+            balance += isDebit ? -amount : amount;
         }
+        sb.Append(":62F:").Append(Mt940Balance(balance, data.StatementEnd ?? data.Lines.Select(l => l.Date).DefaultIfEmpty(DateTime.Today).Max(), data.Currency));
         return sb.ToString();
     }
+
+    /// <summary>"C260131RON1500,00": credit or debit mark, date, currency and the amount with a comma.</summary>
+    private static string Mt940Balance(decimal balance, DateTime date, string currency) =>
+        (balance < 0m ? "D" : "C") + date.ToString("yyMMdd", CultureInfo.InvariantCulture) +
+        (string.IsNullOrWhiteSpace(currency) ? "RON" : currency) +
+        Math.Abs(balance).ToString("0.00", CultureInfo.InvariantCulture).Replace('.', ',') + "\r\n";
 
     /// <summary>
     /// Uses anonymous objects so the JSON keys come out in snake_case. Nullable dates become JSON
