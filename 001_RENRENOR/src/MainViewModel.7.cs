@@ -455,10 +455,10 @@ public sealed partial class MainViewModel : INotifyPropertyChanged
 
         PickBankStatementCommand = new RelayCommand(PickBankStatementAsync, () => !IsBankStatementBusy);
         ExportBankStatementMt940Command = new RelayCommand(ExportBankStatementMt940Async, CanExportBankStatementMt940);
-        ExportBankCreditLineMt940Command = new RelayCommand(ExportBankCreditLineMt940Async, CanExportBankCreditLineMt940);
+        ExportBankCreditLineMt940Command = new RelayCommand(ExportCreditLineMt940, CanExportBankCreditLineMt940);
         // JSON export is offered only after a statement has been parsed and its result is still
         // held in _lastBankStatementParse.
-        ExportBankStatementJsonCommand = new RelayCommand(ExportBankStatementJsonAsync, () => !IsBankStatementBusy && _lastBankStatementParse is not null);
+        ExportBankStatementJsonCommand = new RelayCommand(ExportBankStatementJson, () => !IsBankStatementBusy && _lastBankStatementParse is not null);
         // The property pattern also covers null: a null collection fails the match, just like an
         // empty one, so neither disables the command by throwing.
         SelectAllBankStatementCommand = new RelayCommand(SelectAllBankStatementLines, () =>
