@@ -378,6 +378,10 @@ private void RemapBankStatementFromSelection()
             }
 
             var selected = GetSelectedBankStatementLines();
+            // The rows to import follow the selection, posted on the chosen 5121 account.
+            _pendingBankStatementRows = selected.Count == 0 || SelectedBankAccount is null
+                ? null
+                : BankStatementMapper.Map(_lastBankStatementParse, SelectedBankAccount, selected).Rows;
             if (selected.Count == 0)
             {
                 BankStatementStatusText = "Bifează tranzacțiile pe care vrei să le exporți.";
@@ -428,6 +432,7 @@ private void RaiseBankStatementExportCommands()
             (ExportBankStatementMt940Command as RelayCommand)?.RaiseCanExecuteChanged();
             (ExportBankCreditLineMt940Command as RelayCommand)?.RaiseCanExecuteChanged();
             (ExportBankStatementJsonCommand as RelayCommand)?.RaiseCanExecuteChanged();
+            (ImportBankStatementCommand as RelayCommand)?.RaiseCanExecuteChanged();
         }
 
 /// <summary>

@@ -454,6 +454,7 @@ public sealed partial class MainViewModel : INotifyPropertyChanged
         RefreshPortfolioCommand = new RelayCommand(RefreshPortfolioNow, () => !IsBackupBusy);
 
         PickBankStatementCommand = new RelayCommand(PickBankStatementAsync, () => !IsBankStatementBusy);
+        ImportBankStatementCommand = new RelayCommand(ImportBankStatementAsync, () => !IsBankStatementBusy && _pendingBankStatementRows is { Count: > 0 });
         ExportBankStatementMt940Command = new RelayCommand(ExportBankStatementMt940Async, CanExportBankStatementMt940);
         ExportBankCreditLineMt940Command = new RelayCommand(ExportCreditLineMt940, CanExportBankCreditLineMt940);
         // JSON export is offered only after a statement has been parsed and its result is still
