@@ -26,7 +26,7 @@ public sealed partial class MainViewModel
 
     #region Setari
 
-    private async void BrowseSettingsSagaRootPath()
+    private async void BrowseSagaRootAsync()
 
     {
 
@@ -69,7 +69,7 @@ public sealed partial class MainViewModel
             // path is kept.
             if (folder != null && !string.IsNullOrWhiteSpace(folder.Path))
 
-                SettingsSagaRootPath = folder.Path;
+                StoreSagaRoot(folder.Path);
 
         }
 

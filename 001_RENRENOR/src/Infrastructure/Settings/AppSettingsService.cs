@@ -4,10 +4,13 @@
  * file, so every later Load returns the instance last saved rather than re-reading the disk. Both
  * normalize the object first, keeping the accounting root path and the stale-backup threshold in
  * their allowed forms. A single lock serializes loads and saves, and read or write errors never
- * reach the caller.
+ * reach the caller. ProtectSecret / UnprotectSecret turn the VPS and SMTP passwords into the
+ * DPAPI-protected Base64 text that the settings object stores.
  */
 using System;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json;
 
 namespace RENRENOR.Infrastructure.Settings;
@@ -121,6 +124,42 @@ public static class AppSettingsService
             }
         }
     }
+
+    /// <summary>
+    /// Turns a password into the Base64 text kept in the *PasswordProtected fields: on Windows it
+    /// is encrypted with DPAPI for the current user, elsewhere (tests, no DPAPI) only Base64
+    /// encoded. A blank password gives "", which means no stored password.
+    /// </summary>
+    public static string ProtectSecret(string? plain)
+    {
+        if (string.IsNullOrEmpty(plain)) return "";
+        var bytes = Encoding.UTF8.GetBytes(plain);
+        if (OperatingSystem.IsWindows())
+            bytes = ProtectedData.Protect(bytes, SecretEntropy, DataProtectionScope.CurrentUser);
+        return Convert.ToBase64String(bytes);
+    }
+
+    /// <summary>
+    /// Reverses ProtectSecret. A value that cannot be read back (corrupt, or encrypted by another
+    /// Windows user or machine) gives "", so the password simply has to be typed again.
+    /// </summary>
+    public static string UnprotectSecret(string? stored)
+    {
+        if (string.IsNullOrWhiteSpace(stored)) return "";
+        try
+        {
+            var bytes = Convert.FromBase64String(stored);
+            if (OperatingSystem.IsWindows())
+                bytes = ProtectedData.Unprotect(bytes, SecretEntropy, DataProtectionScope.CurrentUser);
+            return Encoding.UTF8.GetString(bytes);
+        }
+        catch
+        {
+            return "";
+        }
+    }
+
+    private static readonly byte[] SecretEntropy = Encoding.UTF8.GetBytes("RENRENOR.AppSettings");
 
     /// <summary>
     /// A blank root path gets the default. Otherwise surrounding spaces and trailing slashes are
