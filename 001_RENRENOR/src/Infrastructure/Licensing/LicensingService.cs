@@ -9,10 +9,14 @@ public sealed class LicensingService
 {
     public const string LicenseServerUrl = "https://license-server.example/api";
     public const int TrialDays = 30;
+    /// <summary>Environment setting that points at another licence server (e.g. the stand-in).</summary>
+    public const string LicenseUrlVariable = "RENRENOR_LICENSE_URL";
 
-    private static string RegisterUrl => LicenseServerUrl.TrimEnd('/') + "/register";
+    private static string ServerUrl => Environment.GetEnvironmentVariable(LicenseUrlVariable)?.Trim() is { Length: > 0 } url ? url : LicenseServerUrl;
 
-    private static string ValidateUrl => LicenseServerUrl.TrimEnd('/') + "/validate";
+    private static string RegisterUrl => ServerUrl.TrimEnd('/') + "/register";
+
+    private static string ValidateUrl => ServerUrl.TrimEnd('/') + "/validate";
 
     private static readonly HttpClient Http = CreateClient();
     private static readonly JsonSerializerOptions JsonOpts = new()

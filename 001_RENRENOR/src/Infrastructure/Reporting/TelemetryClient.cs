@@ -1,5 +1,6 @@
 /*
- * Posts one usage report as JSON to a telemetry endpoint without blocking the caller. Send starts
+ * Posts one usage report as JSON to a telemetry endpoint (RENRENOR_TELEMETRY_URL when set) without
+ * blocking the caller. Send starts
  * SendAsync and discards its task. SendAsync builds the payload, serializes it once, then makes up
  * to three POSTs, retrying only after server errors, 429 responses, network exceptions or
  * timeouts. Any exception ends in the outer catch, so nothing reaches the caller.
@@ -14,6 +15,9 @@ namespace RENRENOR.Infrastructure.Reporting;
 
 public static class TelemetryClient
 {
+    /// <summary>Environment setting that points at another telemetry endpoint (e.g. the stand-in).</summary>
+    public const string UrlVariable = "RENRENOR_TELEMETRY_URL";
+
     /// <summary>
     /// One client is shared by all reports; when its four-second timeout runs out, the request
     /// fails with TaskCanceledException, which is retried.
@@ -47,7 +51,8 @@ public static class TelemetryClient
     {
         try
         {
-            var url = "https://reports.vendor.example/api".TrimEnd('/') + "/telemetry";
+            var url = (Environment.GetEnvironmentVariable(UrlVariable)?.Trim() is { Length: > 0 } configured
+                ? configured : "https://reports.vendor.example/api").TrimEnd('/') + "/telemetry";
             // A null event name becomes "operation"; @event serializes as "event", and null counts
             // or duration are written as JSON null.
             var payload = new
