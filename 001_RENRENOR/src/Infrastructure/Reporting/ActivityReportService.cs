@@ -43,8 +43,8 @@ public static class ActivityReportService
         try
         {
             foreach (var (key, count) in ModuleCountService.Count(company.DatabasePath, from, to))
-                sb.AppendLine($"  {ModuleCountService.Label(key)}: " + (count?.ToString() ?? "indisponibil")
-                              + (ModuleCountService.IsDated(key) ? "" : " (total)"));
+                sb.AppendLine($"  {ModuleCountService.Label(key)}: " + (count is null ? "indisponibil"
+                    : count + (ModuleCountService.IsDated(key) ? "" : " (total)")));
         }
         catch (Exception ex)
         {
