@@ -1,9 +1,9 @@
 /*
- * Posts one usage report as JSON to a telemetry endpoint (RENRENOR_TELEMETRY_URL when set) without
- * blocking the caller. Send starts
+ * Posts one usage report as JSON to a telemetry endpoint without blocking the caller. Send starts
  * SendAsync and discards its task. SendAsync builds the payload, serializes it once, then makes up
  * to three POSTs, retrying only after server errors, 429 responses, network exceptions or
- * timeouts. Any exception ends in the outer catch, so nothing reaches the caller.
+ * timeouts. Any exception ends in the outer catch, so nothing reaches the caller. The endpoint is
+ * the RENRENOR_TELEMETRY_URL setting when set (e.g. the stand-in under stubs/telemetry).
  */
 using System;
 using System.Net.Http;
