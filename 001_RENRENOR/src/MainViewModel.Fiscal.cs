@@ -35,7 +35,7 @@ public sealed partial class MainViewModel : INotifyPropertyChanged
             if (entry?.DateGenerale is null)
             {
                 CuiValidatorResultText = $"CUI {cui} valid, dar nu a fost găsit la ANAF.";
-                OperationHistoryService.Record("CUI", cui, null, success: false);
+                OperationHistoryService.Record(OperationHistoryService.CuiLookupKind, "ANAF", cui, success: false);
                 return;
             }
 
@@ -60,7 +60,7 @@ public sealed partial class MainViewModel : INotifyPropertyChanged
             CuiInfoDataInterogare = DateTime.Now.ToString("dd.MM.yyyy HH:mm");
             CuiInfoHasData = true;
             CuiValidatorResultText = $"CUI {cui} valid — {CuiInfoDenumire}.";
-            OperationHistoryService.Record("CUI", cui, entry.DateGenerale.Denumire, success: true);
+            OperationHistoryService.Record(OperationHistoryService.CuiLookupKind, "ANAF", cui, success: true);
         }
         catch (Exception ex)
         {
