@@ -485,6 +485,9 @@ public sealed partial class MainViewModel : INotifyPropertyChanged
         // goes straight to "N", so at most one option is ever set.
         TogglePaymentOrderTransferNormalCommand = new RelayCommand(() => PaymentOrderTransferType = PaymentOrderTransferType == "N" ? "" : "N");
         TogglePaymentOrderTransferUrgentCommand = new RelayCommand(() => PaymentOrderTransferType = PaymentOrderTransferType == "U" ? "" : "U");
+        // The payment-order page opens on the stored companies and the full catalogs.
+        LoadPaymentOrderCompanies();
+        RefreshPaymentOrderCatalogSuggestions();
 
         PreviewCloneCommand = new RelayCommand(PreviewCloneAsync, CanPreviewClone);
         RunCloneCommand = new RelayCommand(RunCloneAsync, CanRunClone);
