@@ -393,15 +393,15 @@ public sealed partial class MainViewModel : INotifyPropertyChanged
         PaymentOrderCompanyStatusText = "Se interoghează ANAF…";
         try
         {
-            var company = await PaymentOrderService.LookupAnafAsync(PaymentOrderCompanyCif);
+            var company = (await AnafService.LookupAsync(PaymentOrderCompanyCif))?.DateGenerale;
             if (company is null)
             {
                 PaymentOrderCompanyStatusText = "CUI-ul nu a fost găsit la ANAF.";
                 return;
             }
-            PaymentOrderCompanyName = company.Name;
-            PaymentOrderCompanyAddress = company.Address;
-            if (company.Iban.Length > 0) PaymentOrderCompanyIban = company.Iban;
+            PaymentOrderCompanyName = company.Denumire ?? "";
+            PaymentOrderCompanyAddress = company.Adresa ?? "";
+            if (!string.IsNullOrWhiteSpace(company.Iban)) PaymentOrderCompanyIban = company.Iban;
             PaymentOrderCompanyStatusText = "Date preluate de la ANAF. Verifică și salvează firma.";
         }
         catch (Exception ex)

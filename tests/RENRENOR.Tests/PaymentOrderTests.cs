@@ -5,20 +5,23 @@ using Xunit;
 
 namespace RENRENOR.Tests;
 
-/// <summary>
-/// PaymentOrderService keeps its file in LocalApplicationData, which on Linux follows
-/// XDG_DATA_HOME: the tests point it at a temp folder. Tests that change that variable share the
-/// "LocalAppData" collection so they do not run at the same time.
-/// </summary>
-[Collection("LocalAppData")]
 public class PaymentOrderTests
 {
     // The ISO 13616 example of a Romanian IBAN, and a second valid one.
     private const string PayerIban = "RO49AAAA1B31007593840000";
     private const string BeneficiaryIban = "RO66BACX0000001234567890";
 
-    public PaymentOrderTests() =>
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "renrenor-tests-" + Environment.ProcessId));
+    /// <summary>
+    /// PaymentOrderService keeps its file in LocalApplicationData, which on Linux follows
+    /// XDG_DATA_HOME: before any test runs it is moved to a temp folder for the whole run (unless
+    /// another initializer already did), never mid-run.
+    /// </summary>
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void UseTempAppData()
+    {
+        if (Environment.GetEnvironmentVariable("XDG_DATA_HOME")?.Contains("renrenor-appdata-") != true)
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("renrenor-appdata-").FullName);
+    }
 
     private static PaymentOrderDocument Order(string cif) => new()
     {

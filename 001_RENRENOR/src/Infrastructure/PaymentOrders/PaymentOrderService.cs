@@ -3,19 +3,15 @@
  * app data folder, beside the settings file, and holds the rules of the form: validation (an
  * order is saved only when valid), the next number per company and type, IBAN checks (ISO 13616
  * mod 97), the treasury IBAN built from the treasury code and the budget account, the bank of an
- * IBAN, the amount in words and the ANAF lookup of a company by CUI. A missing or corrupt file
- * reads as empty; write errors reach the caller.
+ * IBAN and the amount in words. A missing or corrupt file reads as empty; write errors reach the
+ * caller.
  */
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using System.Text.Json;
-using System.Threading.Tasks;
-using RENRENOR.Infrastructure.Fiscal;
 
 namespace RENRENOR.Infrastructure.PaymentOrders;
 
@@ -277,39 +273,5 @@ public static class PaymentOrderService
         if (lei % 1000 > 0) parts.Add(Words999((int)(lei % 1000), "unu", "doi"));
         var text = lei == 0 ? "zero lei" : lei == 1 ? "un leu" : string.Join(" ", parts) + (lei % 100 == 0 || lei % 100 >= 20 ? " de lei" : " lei");
         return bani > 0 ? $"{text} și {bani} bani" : text;
-    }
-
-    private static readonly HttpClient Http = new() { Timeout = TimeSpan.FromSeconds(20) };
-
-    /// <summary>
-    /// ANAF's VAT registry service; RENRENOR_ANAF_URL points it at another server (a stand-in).
-    /// </summary>
-    private static string AnafUrl =>
-        Environment.GetEnvironmentVariable("RENRENOR_ANAF_URL") is { Length: > 0 } url
-            ? url
-            : "https://webservicesp.anaf.ro/api/PlatitorTvaRest/v9/tva";
-
-    /// <summary>
-    /// The company with that CUI from ANAF (name, fiscal address, IBAN), or null when ANAF does not
-    /// know it. The CUI is checked first; an invalid one throws AnafException before any request.
-    /// </summary>
-    public static async Task<PaymentOrderCompany?> LookupAnafAsync(string cui)
-    {
-        var check = CuiValidationService.Validate(cui);
-        if (!check.IsValid) throw new AnafException(check.Message ?? "CUI invalid.");
-        var digits = long.Parse(new string(cui.Where(char.IsDigit).ToArray()), CultureInfo.InvariantCulture);
-        var body = JsonSerializer.Serialize(new[] { new { cui = digits, data = DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) } });
-        using var response = await Http.PostAsync(AnafUrl, new StringContent(body, Encoding.UTF8, "application/json")).ConfigureAwait(false);
-        if (!response.IsSuccessStatusCode) throw new AnafException($"ANAF a răspuns {(int)response.StatusCode}.");
-        var result = JsonSerializer.Deserialize<AnafTvaResponse>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
-        var general = result?.Found?.FirstOrDefault()?.DateGenerale;
-        if (general is null) return null;
-        return new PaymentOrderCompany
-        {
-            Cif = digits.ToString(CultureInfo.InvariantCulture),
-            Name = general.Denumire ?? "",
-            Address = general.Adresa ?? "",
-            Iban = general.Iban ?? "",
-        };
     }
 }
