@@ -292,7 +292,8 @@ public sealed partial class MainViewModel : INotifyPropertyChanged
     {
         if (SelectedPaymentOrder is not { } document) return;
         const uint MbYesNoQuestion = 0x04 | 0x20;
-        if (ShowMessage($"Ștergi {document.Type} nr. {document.Number} din {document.IssueDate}?", "Ordine de plată", MbYesNoQuestion) != 6)
+        const int IdYes = 6;
+        if (ShowMessage($"Ștergi {document.Type} nr. {document.Number} din {document.IssueDate}?", "Ordine de plată", MbYesNoQuestion) != IdYes)
             return;
         try
         {
