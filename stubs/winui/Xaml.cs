@@ -1,0 +1,131 @@
+/*
+ * Stand-in for the Windows App SDK (WinUI 3) types that the view model and its converters use, so
+ * that they build and run on Linux, where WinUI cannot: only the members the program's code-behind
+ * and view model touch. There is no XAML and no window on screen: a window or the application only
+ * holds its content, the UI thread's queue runs what is handed to it, and brushes, colours and
+ * bitmaps are plain data. Not part of the app build (app/RENRENOR.csproj uses the real packages).
+ */
+using System.Runtime.InteropServices.WindowsRuntime;
+
+// Namespaces the sources name in using directives and take nothing from.
+namespace Windows.Devices.Sms { }
+namespace Windows.Devices.Bluetooth.Advertisement { }
+namespace Windows.UI.Core { }
+namespace Windows.Foundation.Collections { }
+namespace Microsoft.UI.Xaml.Documents { }
+namespace Microsoft.UI.Xaml.Input { }
+namespace Microsoft.UI.Xaml.Navigation { }
+namespace Microsoft.UI.Xaml.Shapes { }
+namespace Microsoft.UI.Xaml.Controls { }
+namespace Microsoft.UI.Text { }
+namespace Microsoft.UI.Content { }
+
+namespace Windows.ApplicationModel.Activation { }
+
+namespace Windows.UI
+{
+    public readonly record struct Color(byte A, byte R, byte G, byte B)
+    {
+        public static Color FromArgb(byte a, byte r, byte g, byte b) => new(a, r, g, b);
+    }
+}
+
+namespace Microsoft.UI.Xaml
+{
+    public enum Visibility { Visible, Collapsed }
+    public enum HorizontalAlignment { Left, Center, Right, Stretch }
+
+    public class UIElement { }
+    public class FrameworkElement : UIElement
+    {
+        public object? DataContext { get; set; }
+    }
+
+    public sealed class LaunchActivatedEventArgs { }
+
+    /// <summary>The application object; markup loading has nothing to load here.</summary>
+    public class Application
+    {
+        protected virtual void OnLaunched(LaunchActivatedEventArgs args) { }
+        public static void LoadComponent(object component, Uri resourceLocator) { }
+    }
+
+    /// <summary>A window that is never shown: it holds its content and is active once activated.</summary>
+    public class Window
+    {
+        public UIElement? Content { get; set; }
+        public void Activate() { }
+    }
+}
+
+namespace Microsoft.UI.Xaml.Data
+{
+    public interface IValueConverter
+    {
+        object Convert(object value, Type targetType, object parameter, string language);
+        object ConvertBack(object value, Type targetType, object parameter, string language);
+    }
+}
+
+namespace Microsoft.UI.Xaml.Media
+{
+    public class Brush { }
+    public sealed class SolidColorBrush(global::Windows.UI.Color color) : Brush
+    {
+        public global::Windows.UI.Color Color { get; } = color;
+    }
+    public class ImageSource { }
+}
+
+namespace Windows.Storage.Streams
+{
+    public interface IBuffer
+    {
+        byte[] Data { get; }
+    }
+}
+
+namespace System.Runtime.InteropServices.WindowsRuntime
+{
+    public static class WindowsRuntimeBufferExtensions
+    {
+        public static Stream AsStream(this global::Windows.Storage.Streams.IBuffer source) => new MemoryStream(source.Data, writable: true);
+    }
+}
+
+namespace Microsoft.UI.Xaml.Media.Imaging
+{
+    /// <summary>A bitmap kept as its BGRA8 pixel bytes.</summary>
+    public sealed class WriteableBitmap(int pixelWidth, int pixelHeight) : ImageSource
+    {
+        private sealed record PixelBytes(byte[] Data) : global::Windows.Storage.Streams.IBuffer;
+
+        public int PixelWidth { get; } = pixelWidth;
+        public int PixelHeight { get; } = pixelHeight;
+        public global::Windows.Storage.Streams.IBuffer PixelBuffer { get; } = new PixelBytes(new byte[pixelWidth * pixelHeight * 4]);
+        public void Invalidate() { }
+    }
+}
+
+namespace Microsoft.UI.Dispatching
+{
+    /// <summary>
+    /// The UI thread's queue. Without a message loop there is no other thread to hand work to:
+    /// every caller counts as the UI thread, and what is enqueued runs at once.
+    /// </summary>
+    public sealed class DispatcherQueue
+    {
+        private static readonly DispatcherQueue Current = new();
+
+        public static DispatcherQueue GetForCurrentThread() => Current;
+        public bool HasThreadAccess => true;
+
+        public bool TryEnqueue(DispatcherQueueHandler callback)
+        {
+            callback();
+            return true;
+        }
+    }
+
+    public delegate void DispatcherQueueHandler();
+}
