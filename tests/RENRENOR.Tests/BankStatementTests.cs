@@ -12,7 +12,7 @@ public class BankStatementTests
 {
     // A current-account page with three movements (the first one's description runs on a second
     // line) and a credit-line contract page with two.
-    private static readonly Lazy<string> Statement = new(() => MakePdf(
+    internal static readonly Lazy<string> Statement = new(() => MakePdf(
         new[]
         {
             T(40, 800, "EXTRAS DE CONT nr. 7 din 31.01.2026"), T(40, 785, "Titular: ALFA CONSULT SRL"),
