@@ -2,7 +2,7 @@
  * Stand-in for the Windows App SDK (WinUI 3) types that the view model and its converters use, so
  * that they build and run on Linux, where WinUI cannot: only the members the program's code-behind
  * and view model touch. There is no XAML and no window on screen: a window or the application only
- * holds its content, the UI thread's queue runs what is handed to it, and brushes, colours and
+ * holds its content, a thread's queue posts to that thread's message loop, and brushes, colours and
  * bitmaps are plain data. Not part of the app build (app/RENRENOR.csproj uses the real packages).
  */
 using System.Runtime.InteropServices.WindowsRuntime;
@@ -110,19 +110,23 @@ namespace Microsoft.UI.Xaml.Media.Imaging
 namespace Microsoft.UI.Dispatching
 {
     /// <summary>
-    /// The UI thread's queue. Without a message loop there is no other thread to hand work to:
-    /// every caller counts as the UI thread, and what is enqueued runs at once.
+    /// A thread's queue: it posts to the SynchronizationContext that the thread had when its queue
+    /// was first asked for (the UI thread's message loop). A thread without one has no loop, and
+    /// what is enqueued there runs at once.
     /// </summary>
     public sealed class DispatcherQueue
     {
-        private static readonly DispatcherQueue Current = new();
+        [ThreadStatic] private static DispatcherQueue? _current;
+        private readonly int _threadId = Environment.CurrentManagedThreadId;
+        private readonly SynchronizationContext? _loop = SynchronizationContext.Current;
 
-        public static DispatcherQueue GetForCurrentThread() => Current;
-        public bool HasThreadAccess => true;
+        public static DispatcherQueue GetForCurrentThread() => _current ??= new();
+        public bool HasThreadAccess => Environment.CurrentManagedThreadId == _threadId;
 
         public bool TryEnqueue(DispatcherQueueHandler callback)
         {
-            callback();
+            if (_loop is null) callback();
+            else _loop.Post(_ => callback(), null);
             return true;
         }
     }
