@@ -28,13 +28,12 @@ namespace Windows.Storage.Pickers
         internal static string? Next() => Answers.TryDequeue(out var path) ? path : null;
     }
 
-    public enum PickerLocationId { DocumentsLibrary, ComputerFolder, Desktop, Downloads }
+    public enum PickerLocationId { ComputerFolder }
 
     public sealed class FileSavePicker
     {
         public IDictionary<string, IList<string>> FileTypeChoices { get; } = new Dictionary<string, IList<string>>();
         public string SuggestedFileName { get; set; } = "";
-        public PickerLocationId SuggestedStartLocation { get; set; }
         public Task<StorageFile?> PickSaveFileAsync()
             => Task.FromResult(FilePickerStandIn.Next() is { } path ? new StorageFile(path) : null);
     }
@@ -42,7 +41,6 @@ namespace Windows.Storage.Pickers
     public sealed class FileOpenPicker
     {
         public IList<string> FileTypeFilter { get; } = new List<string>();
-        public PickerLocationId SuggestedStartLocation { get; set; }
         public Task<StorageFile?> PickSingleFileAsync()
             => Task.FromResult(FilePickerStandIn.Next() is { } path ? new StorageFile(path) : null);
     }

@@ -20,8 +20,6 @@ namespace Microsoft.UI.Xaml.Controls { }
 namespace Microsoft.UI.Text { }
 namespace Microsoft.UI.Content { }
 
-namespace Windows.ApplicationModel.Activation { }
-
 namespace Windows.UI
 {
     public readonly record struct Color(byte A, byte R, byte G, byte B)
@@ -69,8 +67,7 @@ namespace Microsoft.UI.Xaml.Data
 
 namespace Microsoft.UI.Xaml.Media
 {
-    public class Brush { }
-    public sealed class SolidColorBrush(global::Windows.UI.Color color) : Brush
+    public sealed class SolidColorBrush(global::Windows.UI.Color color)
     {
         public global::Windows.UI.Color Color { get; } = color;
     }
