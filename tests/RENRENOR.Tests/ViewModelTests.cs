@@ -112,10 +112,22 @@ public class ViewModelTests
         using var con = FirebirdHelper.OpenEmbedded(db);
         foreach (var sql in new[]
         {
-            "CREATE TABLE ARTICOLE (COD VARCHAR(20), DENUMIRE VARCHAR(60))", "INSERT INTO ARTICOLE VALUES ('A1', 'Șurub')",
+            "CREATE TABLE ARTICOLE (COD VARCHAR(20), DENUMIRE VARCHAR(60), UM VARCHAR(5), DEN_TIP VARCHAR(20), TIP VARCHAR(5), TVA NUMERIC(15,4), STOC NUMERIC(15,4), PRET_VANZ NUMERIC(15,4), PRET_V_TVA NUMERIC(15,4))",
             "CREATE TABLE INTRARI (ID_INTRARE INTEGER, DATA DATE, COD_VALUTA VARCHAR(3))", "INSERT INTO INTRARI VALUES (1, CURRENT_DATE, 'RON')",
         })
             new FbCommand(sql, con).ExecuteNonQuery();
+        using var article = new FbCommand("INSERT INTO ARTICOLE (COD, DENUMIRE, PRET_VANZ) VALUES (@C, 'Șurub', 2.5)", con);
+        article.Parameters.AddWithValue("@C", "A" + code);
+        article.ExecuteNonQuery();
+    }
+
+    private static List<string> Articole(string db)
+    {
+        using var con = FirebirdHelper.OpenEmbedded(db);
+        using var r = new FbCommand("SELECT COD || ' ' || DENUMIRE || ' ' || PRET_VANZ FROM ARTICOLE ORDER BY COD", con).ExecuteReader();
+        var rows = new List<string>();
+        while (r.Read()) rows.Add(r.GetString(0));
+        return rows;
     }
 
     [Fact]
@@ -248,6 +260,31 @@ public class ViewModelTests
 
         Assert.Equal("E-mail trimis cu PDF-ul atașat.", vm.PaymentOrderStatusText);
         Assert.Contains(Directory.GetFiles(_servers.MailFolder, "*.eml"), f => File.ReadAllText(f).Contains("X-Envelope-To: client@exemplu.ro"));
+    }
+
+    [Theory]
+    [InlineData(6, new[] { "A0001 Șurub 2.5000", "A0002 Șurub 2.5000" })] // IDYES
+    [InlineData(7, new[] { "A0002 Șurub 2.5000" })] // IDNO: nothing is written
+    public async Task Articles_exported_from_one_company_are_imported_into_another_once_confirmed(int answer, string[] expected)
+    {
+        File.Delete(_servers.LicenceCache); // a new installation, in its trial
+        var zip = Path.Combine(Directory.CreateTempSubdirectory("vm-io-").FullName, "articole.zip");
+        var vm = await NewViewModel();
+        await OpenRoot(vm, SagaRoot("0001", "0002"));
+        await Act(() => { }, () => !vm.LicenseBusy);
+
+        FilePickerStandIn.Enqueue(zip);
+        await Act(() => vm.ExportArticoleCommand.Execute(null), () => !vm.IsBusy);
+        Assert.Equal("Export ARTICOLE (OK)", vm.OperationText);
+        SetMessageBoxAnswer(answer);
+        FilePickerStandIn.Enqueue(zip);
+        await Act(() =>
+        {
+            vm.SelectedCompany = vm.Companies[1];
+            vm.ImportArticoleCommand.Execute(null);
+        }, () => !vm.IsBusy);
+
+        Assert.Equal(expected, Articole(vm.Companies[1].DatabasePath));
     }
 
     [Fact]
