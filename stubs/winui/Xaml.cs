@@ -31,7 +31,7 @@ namespace Windows.UI
 namespace Microsoft.UI.Xaml
 {
     public enum Visibility { Visible, Collapsed }
-    public enum HorizontalAlignment { Left, Center, Right, Stretch }
+    public enum HorizontalAlignment { Left, Right }
 
     public class UIElement { }
     public class FrameworkElement : UIElement
@@ -48,7 +48,7 @@ namespace Microsoft.UI.Xaml
         public static void LoadComponent(object component, Uri resourceLocator) { }
     }
 
-    /// <summary>A window that is never shown: it holds its content and is active once activated.</summary>
+    /// <summary>A window that is never shown: it holds its content, and activating it shows nothing.</summary>
     public class Window
     {
         public UIElement? Content { get; set; }
