@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using FirebirdSql.Data.FirebirdClient;
 using RENRENOR.Infrastructure.Fiscal;
 using RENRENOR.Infrastructure.Licensing;
+using RENRENOR.Infrastructure.Portfolio;
 using RENRENOR.Infrastructure.Reporting;
 using RENRENOR.Infrastructure.Updates;
 using UglyToad.PdfPig;
@@ -62,6 +63,7 @@ public class ViewModelTests
     public ViewModelTests(Servers servers)
     {
         _servers = servers;
+        File.Delete(servers.LicenceCache); // each window opens on a new installation, in its trial
         Environment.SetEnvironmentVariable(FirebirdHelper.ServerVariable, "localhost");
         Environment.SetEnvironmentVariable(LicensingService.LicenseUrlVariable, servers.Licence.Url + "/api");
         Environment.SetEnvironmentVariable(AnafService.UrlVariable, $"http://localhost:{servers.Anaf.Port}");
@@ -69,7 +71,13 @@ public class ViewModelTests
     }
 
     private Task<T> Ui<T>(Func<T> f) => _ui.Run(f);
-    private Task<MainViewModel> NewViewModel() => Ui(() => new MainWindow().ViewModel);
+    /// <summary>The window as the app opens it, once its licence check at start is done.</summary>
+    private async Task<MainViewModel> NewViewModel()
+    {
+        var vm = await Ui(() => new MainWindow().ViewModel);
+        await Act(() => { }, () => !vm.LicenseBusy);
+        return vm;
+    }
 
     /// <summary>Does what the user does on the UI thread, then waits until the page shows it done.</summary>
     private async Task Act(Action user, Func<bool>? done = null)
@@ -267,11 +275,9 @@ public class ViewModelTests
     [InlineData(7, new[] { "A0002 Șurub 2.5000" })] // IDNO: nothing is written
     public async Task Articles_exported_from_one_company_are_imported_into_another_once_confirmed(int answer, string[] expected)
     {
-        File.Delete(_servers.LicenceCache); // a new installation, in its trial
         var zip = Path.Combine(Directory.CreateTempSubdirectory("vm-io-").FullName, "articole.zip");
         var vm = await NewViewModel();
         await OpenRoot(vm, SagaRoot("0001", "0002"));
-        await Act(() => { }, () => !vm.LicenseBusy);
 
         FilePickerStandIn.Enqueue(zip);
         await Act(() => vm.ExportArticoleCommand.Execute(null), () => !vm.IsBusy);
@@ -288,12 +294,54 @@ public class ViewModelTests
     }
 
     [Fact]
+    public async Task The_clone_previews_then_copies_the_source_articles_into_the_checked_target()
+    {
+        var vm = await NewViewModel();
+        await OpenRoot(vm, SagaRoot("0001", "0002"));
+        SetMessageBoxAnswer(6);
+
+        await Act(() =>
+        {
+            (vm.CloneClienti, vm.CloneFurnizori, vm.CloneConturi) = (false, false, false);
+            vm.SelectedCloneSource = vm.Companies[0];
+            vm.CloneTargets[1].IsChecked = true;
+            vm.PreviewCloneCommand.Execute(null);
+        }, () => !vm.IsCloneBusy);
+        var row = Assert.Single(vm.ClonePreviewRows);
+        Assert.Equal(("0002", "A0001", "Adăugare"), (row.TargetName, row.Cod, row.Action));
+        await Act(() => vm.RunCloneCommand.Execute(null), () => !vm.IsCloneBusy);
+
+        Assert.Equal(new[] { "A0001 Șurub 2.5000", "A0002 Șurub 2.5000" }, Articole(vm.Companies[1].DatabasePath));
+    }
+
+    [Fact]
+    public async Task The_portfolio_refresh_flags_a_company_inactive_at_anaf_and_without_backup()
+    {
+        var root = SagaRoot("0001");
+        var config = Path.Combine(root, "CONFIG.FDB");
+        File.Delete(config); // a real configuration database, listing the company's CUI
+        FbConnection.CreateDatabase(FirebirdHelper.BuildConnectionString(config), overwrite: true);
+        using (var con = FirebirdHelper.OpenEmbedded(config))
+            foreach (var sql in new[] { "CREATE TABLE FIRME (COD VARCHAR(20), COD_FISCAL VARCHAR(20))", "INSERT INTO FIRME VALUES ('0001', '1234565')" })
+                new FbCommand(sql, con).ExecuteNonQuery();
+        var vm = await NewViewModel();
+
+        await Act(() =>
+        {
+            (vm.SagaRootPath, vm.SettingsModulePortfolioEnabled) = (root, true);
+            vm.RefreshPortfolioCommand.Execute(null);
+        }, () => vm.PortfolioAlerts.Any(a => a.Kind == PortfolioAlertKind.Anaf));
+
+        Assert.Contains(vm.PortfolioAlerts, a => a.Kind == PortfolioAlertKind.Backup && a.CompanyName == "0001");
+        Assert.Equal("1 din 1 firme cu alerte (prag backup: 15 zile).", vm.PortfolioSummaryText);
+    }
+
+    [Fact]
     public async Task The_licence_server_refusing_the_key_restricts_the_app()
     {
         Directory.CreateDirectory(Path.GetDirectoryName(_servers.LicenceCache)!);
         File.WriteAllText(_servers.LicenceCache, $"{{\"license_key\":\"ORICE-CHEIE\",\"install_date\":\"{DateTime.Now:O}\",\"is_trial\":false}}");
         var vm = await NewViewModel();
-        await Act(() => { }, () => !vm.LicenseBusy);
 
         await Act(() => vm.RefreshLicenseCommand.Execute(null), () => !vm.LicenseBusy);
 
