@@ -45,6 +45,7 @@ public sealed partial class MainViewModel
         SelectedBackupRow = BackupCompanies.FirstOrDefault(r => string.Equals(r.CompanyKey, selectedKey, StringComparison.OrdinalIgnoreCase));
         RaiseAllCanExecuteChanged();
         RefreshSelectedCompanyBackupStatus();
+        RefreshPortfolioAlerts();
     }
 
     private void OnBackupRowChanged(object? sender, PropertyChangedEventArgs e)

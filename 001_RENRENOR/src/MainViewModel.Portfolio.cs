@@ -1,7 +1,8 @@
 /*
- * The Portfolio page and the transfer-card module map. RefreshPortfolioNow rescans the backup list,
- * rebuilds the alerts, then asks ANAF (off the UI thread, once at a time) about the companies' CUIs
- * and rebuilds them again with the answers, which are kept for the session. RefreshPortfolioAlerts
+ * The Portfolio page and the transfer-card module map. RefreshPortfolioNow rescans the backup list
+ * (which rebuilds the alerts, as every refresh of that list does), then asks ANAF (off the UI
+ * thread, once at a time) about the companies' CUIs and rebuilds the alerts with the answers,
+ * which are kept for the session. RefreshPortfolioAlerts
  * computes the alerts through PortfolioService from the backup rows, those answers and the
  * staleness threshold in Settings; ApplyPortfolioFilter shows the kind picked in the filter.
  */
@@ -41,8 +42,8 @@ public sealed partial class MainViewModel
 
     private async void RefreshPortfolioNow()
     {
+        // The backup list refresh also rebuilds the alerts from the new rows.
         RefreshBackupStatusList();
-        RefreshPortfolioAlerts();
         var cuis = BackupCompanies.Select(r => r.CodFiscal).Where(c => !string.IsNullOrWhiteSpace(c)).ToList();
         if (_backupAnafScanRunning || cuis.Count == 0) return;
         _backupAnafScanRunning = true;

@@ -81,7 +81,8 @@ public sealed class ChatViewModel : INotifyPropertyChanged
     }
 
     /// <summary>Connects once; after a failure or a closed connection the next call tries again.</summary>
-    public Task EnsureStartedAsync() => _start ??= StartAsync();
+    public Task EnsureStartedAsync() =>
+        IsConnected ? Task.CompletedTask : _start is { IsCompleted: false } running ? running : _start = StartAsync();
 
     private async Task StartAsync()
     {
@@ -89,7 +90,6 @@ public sealed class ChatViewModel : INotifyPropertyChanged
         if (string.IsNullOrWhiteSpace(url))
         {
             StatusText = "Chat indisponibil: serverul de suport nu este configurat.";
-            _start = null;
             return;
         }
         var socket = new ClientWebSocket();
@@ -102,7 +102,6 @@ public sealed class ChatViewModel : INotifyPropertyChanged
         {
             socket.Dispose();
             StatusText = "Conectarea la suport a eșuat: " + ex.Message;
-            _start = null;
             return;
         }
         _socket = socket;
@@ -154,7 +153,6 @@ public sealed class ChatViewModel : INotifyPropertyChanged
         OnUi(() =>
         {
             _socket = null;
-            _start = null;
             IsConnected = false;
             if (StatusText == "Conectat la suport.") StatusText = "Conexiunea cu suportul s-a închis.";
         });
