@@ -16,5 +16,7 @@ public sealed partial class MainWindow : Window
         ViewModel = new MainViewModel();
         if (Content is FrameworkElement root)
             root.DataContext = ViewModel;
+        // The chat panel has no page of its own in this window, so its connection starts here.
+        _ = ViewModel.StartChatAsync();
     }
 }
