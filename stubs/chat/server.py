@@ -20,7 +20,7 @@ import sys
 import tempfile
 import threading
 
-GUID = "258EAFA5-E914-47DA-95CA-C5AB0DC11B85"
+GUID = "258EAFA5-E914-47DA-95CA-C5AB0DC85B11"
 HERE = os.path.dirname(os.path.abspath(__file__))
 PORT = int(sys.argv[1]) if len(sys.argv) > 1 else 18474
 MODULES = sys.argv[2] if len(sys.argv) > 2 else os.path.join(HERE, "modules.json")

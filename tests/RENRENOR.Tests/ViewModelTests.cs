@@ -1,6 +1,9 @@
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using System.Net.WebSockets;
+using System.Text.Json;
 using FirebirdSql.Data.FirebirdClient;
+using RENRENOR.Infrastructure.Chat;
 using RENRENOR.Infrastructure.Fiscal;
 using RENRENOR.Infrastructure.Licensing;
 using RENRENOR.Infrastructure.Portfolio;
@@ -347,6 +350,48 @@ public class ViewModelTests
 
         Assert.Contains($"Firmă: {code} ({code})", File.ReadAllText(file));
         Assert.Contains("INTRĂRI: 1", File.ReadAllText(file));
+    }
+    [Fact]
+    public async Task The_support_chat_takes_the_server_modules_and_carries_messages_both_ways()
+    {
+        var modules = Temp("modules.json");
+        File.WriteAllText(modules, "{\"chat\":true,\"fiscal\":false}");
+        using var server = new StubProcess("chat/server.py", modules, Temp("chat.jsonl"));
+        var url = new Uri($"ws://127.0.0.1:{server.Port}/");
+        using var support = new ClientWebSocket();
+        await support.ConnectAsync(url, default);
+        // Set once the window's licence check is done, as its answer also replaces the module list.
+        var vm = await NewViewModel();
+        Environment.SetEnvironmentVariable(ChatViewModel.UrlVariable, url.ToString());
+        try
+        {
+            await Act(() => _ = vm.StartChatAsync(), () => vm.Chat.IsConnected && !vm.ServerModuleFiscalEnabled);
+            Assert.True(vm.ServerModuleChatEnabled);
+
+            await Act(() => { vm.Chat.DraftText = "Nu pot importa intrările."; vm.Chat.SendCommand.Execute(null); });
+            Assert.Equal("Nu pot importa intrările.", await NextMessageText(support));
+            var reply = JsonSerializer.SerializeToUtf8Bytes(new { type = "message", from = "Suport", text = "Vă ajutăm imediat." });
+            await support.SendAsync(reply, WebSocketMessageType.Text, true, default);
+
+            await Act(() => { }, () => vm.Chat.Messages.Any(m => !m.IsMine && m.Author == "Suport" && m.Text == "Vă ajutăm imediat."));
+            Assert.True(vm.Chat.Messages[0].IsMine);
+        }
+        finally { Environment.SetEnvironmentVariable(ChatViewModel.UrlVariable, null); }
+    }
+
+    /// <summary>The text of the next "message" frame the socket receives (the module list is skipped).</summary>
+    private static async Task<string?> NextMessageText(ClientWebSocket socket)
+    {
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+        var buffer = new byte[8192];
+        while (true)
+        {
+            var frame = new MemoryStream();
+            WebSocketReceiveResult r;
+            do { r = await socket.ReceiveAsync(buffer, timeout.Token); frame.Write(buffer, 0, r.Count); } while (!r.EndOfMessage);
+            using var json = JsonDocument.Parse(frame.ToArray());
+            if (json.RootElement.GetProperty("type").GetString() == "message") return json.RootElement.GetProperty("text").GetString();
+        }
     }
 }
 
