@@ -1,5 +1,4 @@
 using System.IO.Compression;
-using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using FirebirdSql.Data.FirebirdClient;
 using RENRENOR.Core;
@@ -16,16 +15,6 @@ namespace RENRENOR.Tests;
 /// </summary>
 public class BackupTests
 {
-    [DllImport("libc")]
-    private static extern uint umask(uint mask);
-
-    static BackupTests()
-    {
-        Environment.SetEnvironmentVariable(FirebirdHelper.ServerVariable, "localhost");
-        // The server runs as its own user: extracted copies must be writable for it.
-        umask(0);
-    }
-
     private static VpsConnectionOptions Vps(string? password = null, int? port = null) => new()
     {
         Host = Environment.GetEnvironmentVariable("RENRENOR_SFTP_HOST") ?? "localhost",
@@ -38,15 +27,12 @@ public class BackupTests
     /// <summary>A SAGA root with one company whose database holds three ARTICOLE rows.</summary>
     private static (string Root, SagaCompany Company) NewCompany()
     {
-        var root = Directory.CreateTempSubdirectory("backup-root-").FullName;
-        File.SetUnixFileMode(root, (UnixFileMode)0x1FF);
+        var root = TestEnvironment.NewFolder("backup-root-");
         var code = "F" + Guid.NewGuid().ToString("N")[..8];
         Directory.CreateDirectory(Path.Combine(root, code));
         var db = Path.Combine(root, code, "BAZA.FDB");
-        FbConnection.CreateDatabase(FirebirdHelper.BuildConnectionString(db), overwrite: true);
+        TestEnvironment.NewDatabase(db, "CREATE TABLE ARTICOLE (COD VARCHAR(20), DENUMIRE VARCHAR(60))");
         using var con = FirebirdHelper.OpenEmbedded(db);
-        using (var create = new FbCommand("CREATE TABLE ARTICOLE (COD VARCHAR(20), DENUMIRE VARCHAR(60))", con))
-            create.ExecuteNonQuery();
         foreach (var (cod, den) in new[] { ("A1", "Șurub"), ("A2", "Piuliță"), ("A3", "Șaibă") })
         {
             using var insert = new FbCommand("INSERT INTO ARTICOLE (COD, DENUMIRE) VALUES (@C, @D)", con);

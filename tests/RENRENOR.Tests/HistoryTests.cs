@@ -1,5 +1,3 @@
-using System.Diagnostics;
-using System.Net.Sockets;
 using FirebirdSql.Data.FirebirdClient;
 using RENRENOR.Core;
 using RENRENOR.Infrastructure.Licensing;
@@ -45,21 +43,13 @@ public class OperationHistoryTests
     [Fact]
     public void GenerateReport_WritesTheCompanyDocumentsAndOperations()
     {
-        Environment.SetEnvironmentVariable("RENRENOR_FB_SERVER", "localhost");
-        var dir = Path.Combine(Path.GetTempPath(), "renrenor-report-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        File.SetUnixFileMode(dir, (UnixFileMode)0b111_111_111);
-        var db = Path.Combine(dir, "BAZA.FDB");
-        FbConnection.CreateDatabase(Saga.Manager.Data.FirebirdHelper.BuildConnectionString(db), 4096, true, true);
+        var dir = TestEnvironment.NewFolder("renrenor-report-");
+        var db = TestEnvironment.NewDatabase(Path.Combine(dir, "BAZA.FDB"),
+            "CREATE TABLE INTRARI (ID_INTRARE INTEGER, DATA DATE, COD_VALUTA VARCHAR(3))",
+            "CREATE TABLE FURNIZORI (COD VARCHAR(10))",
+            "INSERT INTO FURNIZORI VALUES ('F1')");
         using (var conn = Saga.Manager.Data.FirebirdHelper.OpenEmbedded(db))
         {
-            foreach (var sql in new[]
-            {
-                "CREATE TABLE INTRARI (ID_INTRARE INTEGER, DATA DATE, COD_VALUTA VARCHAR(3))",
-                "CREATE TABLE FURNIZORI (COD VARCHAR(10))",
-                "INSERT INTO FURNIZORI VALUES ('F1')",
-            })
-                new FbCommand(sql, conn).ExecuteNonQuery();
             foreach (var (id, days, currency) in new[] { (1, -30, "RON"), (2, 0, "EUR"), (3, -31, "RON") })
             {
                 using var cmd = new FbCommand("INSERT INTO INTRARI VALUES (@ID, @DATA, @VAL)", conn);
@@ -93,7 +83,7 @@ public class LicenceAndUpdateTests
     [Fact]
     public async Task LicenceServerRefusal_LeavesTheLicenceInactive()
     {
-        using var stub = StandIn.Start("licence");
+        using var stub = new StubProcess("licence/server.py");
         Environment.SetEnvironmentVariable(LicensingService.LicenseUrlVariable, stub.Url + "/api");
         var cache = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".beltarel",
             LicensingService.GetMachineId().Replace("-", "") + ".lic");
@@ -129,53 +119,12 @@ public class LicenceAndUpdateTests
     {
         var file = Path.Combine(Directory.CreateTempSubdirectory("feed-").FullName, "version.json");
         File.WriteAllText(file, $"{{\"version\":\"{published}\",\"downloadUrl\":\"http://127.0.0.1/x.zip\"}}");
-        using var stub = StandIn.Start("updates", file);
+        using var stub = new StubProcess("updates/server.py", file);
         Environment.SetEnvironmentVariable(UpdateChecker.UpdateUrlVariable, stub.Url + "/version.json");
 
         var info = await UpdateChecker.CheckForUpdateAsync();
 
         Assert.Equal(offered, info is not null);
         if (offered) Assert.Equal("http://127.0.0.1/x.zip", info!.DownloadUrl);
-    }
-}
-
-/// <summary>Runs a stubs/&lt;name&gt;/server.py on a free local port for one test.</summary>
-internal sealed class StandIn : IDisposable
-{
-    private readonly Process _process;
-    public string Url { get; }
-
-    private StandIn(Process process, int port)
-    {
-        _process = process;
-        Url = "http://127.0.0.1:" + port;
-    }
-
-    public static StandIn Start(string name, params string[] args)
-    {
-        var root = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(root, "stubs"))) root = Path.GetDirectoryName(root)!;
-        var probe = new TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        var psi = new ProcessStartInfo("python3") { UseShellExecute = false };
-        psi.ArgumentList.Add(Path.Combine(root, "stubs", name, "server.py"));
-        psi.ArgumentList.Add(port.ToString());
-        foreach (var a in args) psi.ArgumentList.Add(a);
-        var stub = new StandIn(Process.Start(psi)!, port);
-        for (var i = 0; i < 100; i++)
-        {
-            try { using var c = new TcpClient("127.0.0.1", port); return stub; }
-            catch (SocketException) { Thread.Sleep(50); }
-        }
-        stub.Dispose();
-        throw new InvalidOperationException(name + " stand-in did not start");
-    }
-
-    public void Dispose()
-    {
-        try { _process.Kill(); _process.WaitForExit(2000); } catch (InvalidOperationException) { }
-        _process.Dispose();
     }
 }

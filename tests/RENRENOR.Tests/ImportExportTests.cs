@@ -18,20 +18,6 @@ public class ImportExportTests
 {
     private static readonly DateTime From = new(2024, 3, 1), To = new(2024, 3, 31);
 
-    /// <summary>The columns of ArticolRow (which lives in a WinUI file the tests cannot build).</summary>
-    public sealed class ArticolTestRow
-    {
-        public string COD { get; set; } = "";
-        public string DENUMIRE { get; set; } = "";
-        public string UM { get; set; } = "";
-        public string DEN_TIP { get; set; } = "";
-        public string TIP { get; set; } = "";
-        public decimal TVA { get; set; }
-        public decimal STOC { get; set; }
-        public decimal PRET_VANZ { get; set; }
-        public decimal PRET_V_TVA { get; set; }
-    }
-
     private static string H<T>(string table, params string[] skip) => $"SELECT {SagaTransfer.Columns<T>("", skip)} FROM {table}";
 
     /// <summary>Lines with the number of their header, so a line tied to the wrong document shows.</summary>
@@ -63,7 +49,7 @@ public class ImportExportTests
             [H<RegistruCasaModel>("REGISTRU", "ID_NOTA")]),
         ["FURNIZORI"] = (Nomenclator<FurnizorRow>("FURNIZORI"), NomenclatorImport<FurnizorRow>("FURNIZORI"), [H<FurnizorRow>("FURNIZORI")]),
         ["CLIENTI"] = (Nomenclator<FurnizorRow>("CLIENTI"), NomenclatorImport<FurnizorRow>("CLIENTI"), [H<FurnizorRow>("CLIENTI")]),
-        ["ARTICOLE"] = (Nomenclator<ArticolTestRow>("ARTICOLE"), NomenclatorImport<ArticolTestRow>("ARTICOLE"), [H<ArticolTestRow>("ARTICOLE")]),
+        ["ARTICOLE"] = (Nomenclator<ArticolRow>("ARTICOLE"), NomenclatorImport<ArticolRow>("ARTICOLE"), [H<ArticolRow>("ARTICOLE")]),
     };
 
     public static TheoryData<string> CaseNames => new(Cases.Keys);
@@ -119,23 +105,12 @@ public class ImportExportTests
     /// <summary>A fresh database with the schema, filled from the named seed sections.</summary>
     private static string NewDb(params string[] sections)
     {
-        Environment.SetEnvironmentVariable(Saga.Manager.Data.FirebirdHelper.ServerVariable, "localhost");
-        var dir = Directory.CreateTempSubdirectory("io-").FullName;
-        File.SetUnixFileMode(dir, (UnixFileMode)0x1FF); // the server runs as the firebird user
-        var db = Path.Combine(dir, "BAZA.FDB");
-        FbConnection.CreateDatabase(Saga.Manager.Data.FirebirdHelper.BuildConnectionString(db), overwrite: true);
-
         var seed = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "io-seed.sql")).Split("-- @");
         var sql = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "io-schema.sql"))
                   + string.Concat(seed.Where(s => sections.Any(n => s.StartsWith(n + "\n"))).Select(s => "--" + s));
-        using var conn = Saga.Manager.Data.FirebirdHelper.OpenEmbedded(db);
-        foreach (var statement in sql.Split(";\n").Select(s => string.Join("\n", s.Split('\n').Where(l => !l.StartsWith("--")))))
-        {
-            if (string.IsNullOrWhiteSpace(statement)) continue;
-            using var cmd = new FbCommand(statement, conn);
-            cmd.ExecuteNonQuery();
-        }
-        return db;
+        return TestEnvironment.NewDatabase(Path.Combine(TestEnvironment.NewFolder("io-"), "BAZA.FDB"),
+            sql.Split(";\n").Select(s => string.Join("\n", s.Split('\n').Where(l => !l.StartsWith("--"))))
+                .Where(s => !string.IsNullOrWhiteSpace(s)).ToArray());
     }
 
     /// <summary>

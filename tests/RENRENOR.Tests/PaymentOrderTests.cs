@@ -11,18 +11,6 @@ public class PaymentOrderTests
     private const string PayerIban = "RO49AAAA1B31007593840000";
     private const string BeneficiaryIban = "RO66BACX0000001234567890";
 
-    /// <summary>
-    /// PaymentOrderService keeps its file in LocalApplicationData, which on Linux follows
-    /// XDG_DATA_HOME: before any test runs it is moved to a temp folder for the whole run (unless
-    /// another initializer already did), never mid-run.
-    /// </summary>
-    [System.Runtime.CompilerServices.ModuleInitializer]
-    internal static void UseTempAppData()
-    {
-        if (Environment.GetEnvironmentVariable("XDG_DATA_HOME")?.Contains("renrenor-appdata-") != true)
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("renrenor-appdata-").FullName);
-    }
-
     private static PaymentOrderDocument Order(string cif) => new()
     {
         CompanyCif = cif, Type = "OP", Number = "7", Amount = "1.234,56", IssueDate = "25.12.2026",

@@ -10,17 +10,9 @@ namespace RENRENOR.Tests;
 /// <summary>Clone of nomenclatures between company databases (Firebird server of .ci/run) and the portfolio alerts.</summary>
 public class PortfolioCloneTests
 {
-    static PortfolioCloneTests() => Environment.SetEnvironmentVariable(FirebirdHelper.ServerVariable, "localhost");
-
     private static SagaCompany NewDb(string name, params string[] sql)
     {
-        var dir = Directory.CreateTempSubdirectory("clone-").FullName;
-        File.SetUnixFileMode(dir, (UnixFileMode)0x1FF);
-        var db = Path.Combine(dir, "BAZA.FDB");
-        FbConnection.CreateDatabase(FirebirdHelper.BuildConnectionString(db), overwrite: true);
-        using var con = FirebirdHelper.OpenEmbedded(db);
-        foreach (var s in sql)
-            using (var cmd = new FbCommand(s, con)) cmd.ExecuteNonQuery();
+        var db = TestEnvironment.NewDatabase(Path.Combine(TestEnvironment.NewFolder("clone-"), "BAZA.FDB"), sql);
         return new SagaCompany { Code = name, Name = name, DatabasePath = db };
     }
 

@@ -7,14 +7,6 @@ namespace RENRENOR.Tests;
 
 public class SettingsMailTests
 {
-    /// <summary>
-    /// Before any test runs, the per-user app data folder (settings, stores) is moved to a fresh
-    /// temp folder for the whole run, so no test touches the real one and none moves it mid-run.
-    /// </summary>
-    [System.Runtime.CompilerServices.ModuleInitializer]
-    internal static void UseTempAppData() =>
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("renrenor-appdata-").FullName);
-
     [Fact]
     public void Settings_survive_a_restart_normalized_and_with_the_passwords_recoverable()
     {

@@ -26,7 +26,6 @@ public sealed class ViewModelCollection : ICollectionFixture<ViewModelTests.Serv
 [Collection(nameof(ViewModelTests))]
 public class ViewModelTests
 {
-    [DllImport("libc")] private static extern uint umask(uint mask);
     [DllImport("user32.dll")] private static extern void SetMessageBoxAnswer(int button);
 
     [ModuleInitializer]
@@ -37,7 +36,7 @@ public class ViewModelTests
     /// <summary>The licence, ANAF and SMTP stand-ins; the licence cache file is put back after.</summary>
     public sealed class Servers : IDisposable
     {
-        internal readonly StandIn Licence = StandIn.Start("licence");
+        public readonly StubProcess Licence = new("licence/server.py");
         public readonly StubProcess Anaf = new("anaf/anaf_stub.py");
         public static readonly string MailFolder = Directory.CreateTempSubdirectory("vm-mail-").FullName;
         public readonly StubProcess Smtp = new("smtp/smtp_stub.py", MailFolder);
@@ -48,7 +47,6 @@ public class ViewModelTests
         public Servers()
         {
             _savedCache = File.Exists(LicenceCache) ? File.ReadAllBytes(LicenceCache) : null;
-            umask(0); // the Firebird server runs as its own user
         }
 
         public void Dispose()
@@ -65,7 +63,6 @@ public class ViewModelTests
     {
         _servers = servers;
         File.Delete(servers.LicenceCache); // each window opens on a new installation, in its trial
-        Environment.SetEnvironmentVariable(FirebirdHelper.ServerVariable, "localhost");
         Environment.SetEnvironmentVariable(LicensingService.LicenseUrlVariable, servers.Licence.Url + "/api");
         Environment.SetEnvironmentVariable(AnafService.UrlVariable, $"http://localhost:{servers.Anaf.Port}");
         Environment.SetEnvironmentVariable(TelemetryClient.UrlVariable, $"http://127.0.0.1:{StubProcess.FreePort()}/api");
@@ -110,27 +107,19 @@ public class ViewModelTests
     /// </summary>
     private static string SagaRoot(params string[] codes)
     {
-        var root = Directory.CreateTempSubdirectory("vm-saga-").FullName;
-        File.SetUnixFileMode(root, (UnixFileMode)0x1FF);
-        NewDatabase(Path.Combine(root, "CONFIG.FDB"),
+        var root = TestEnvironment.NewFolder("vm-saga-");
+        TestEnvironment.NewDatabase(Path.Combine(root, "CONFIG.FDB"),
             ["CREATE TABLE FIRME (COD VARCHAR(20), COD_FISCAL VARCHAR(20))", .. codes.Select(c => $"INSERT INTO FIRME VALUES ('{c}', '1234565')")]);
         foreach (var code in codes) AddCompany(root, code);
         return root;
     }
 
-    private static void AddCompany(string root, string code) => NewDatabase(Path.Combine(Directory.CreateDirectory(Path.Combine(root, code)).FullName, "BAZA.FDB"),
+    private static void AddCompany(string root, string code) => TestEnvironment.NewDatabase(Path.Combine(Directory.CreateDirectory(Path.Combine(root, code)).FullName, "BAZA.FDB"),
         "CREATE TABLE ARTICOLE (COD VARCHAR(20), DENUMIRE VARCHAR(60), UM VARCHAR(5), DEN_TIP VARCHAR(20), TIP VARCHAR(5), TVA NUMERIC(15,4), STOC NUMERIC(15,4), PRET_VANZ NUMERIC(15,4), PRET_V_TVA NUMERIC(15,4))",
         $"INSERT INTO ARTICOLE (COD, DENUMIRE, PRET_VANZ) VALUES ('A{code}', 'Șurub', 2.5)",
         "CREATE TABLE INTRARI (ID_INTRARE INTEGER, DATA DATE, COD_VALUTA VARCHAR(3))", "INSERT INTO INTRARI VALUES (1, CURRENT_DATE, 'RON')");
 
     private static string Temp(string file) => Path.Combine(Directory.CreateTempSubdirectory("vm-").FullName, file);
-
-    private static void NewDatabase(string db, params string[] statements)
-    {
-        FbConnection.CreateDatabase(FirebirdHelper.BuildConnectionString(db), overwrite: true);
-        using var con = FirebirdHelper.OpenEmbedded(db);
-        foreach (var sql in statements) new FbCommand(sql, con).ExecuteNonQuery();
-    }
 
     private static List<string> Articole(string db)
     {
@@ -328,7 +317,7 @@ public class ViewModelTests
     {
         var feed = Temp("version.json");
         File.WriteAllText(feed, "{\"version\":\"9.1\",\"downloadUrl\":\"http://127.0.0.1/x.zip\"}");
-        using var updates = StandIn.Start("updates", feed);
+        using var updates = new StubProcess("updates/server.py", feed);
         Environment.SetEnvironmentVariable(UpdateChecker.UpdateUrlVariable, updates.Url + "/version.json");
         var vm = await NewViewModel();
 
