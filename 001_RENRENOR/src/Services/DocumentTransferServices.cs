@@ -9,6 +9,7 @@
 using System;
 using System.Collections.Generic;
 using DORVORO.SAGA.Wpf.Models.IesiriValuta;
+using FirebirdSql.Data.FirebirdClient;
 using RENRENOR.Legacy.Wpf.Models;
 using RENRENOR.Legacy.Wpf.Models.IntrariValuta;
 using Saga.Manager.Data;
@@ -43,12 +44,23 @@ namespace RENRENOR.Services
         }
     }
 
-    /// <summary>Foreign-currency documents: the filter both exports share.</summary>
+    /// <summary>Foreign-currency documents: the filter both exports and the module counts share.</summary>
     internal static class ValutaFilter
     {
         public const string Where = "DATA BETWEEN @D1 AND @D2 AND COALESCE(TRIM(COD_VALUTA), '') NOT IN ('', @LEI)";
 
-        public static (string, object)[] Args(DateTime from, DateTime to) => [("@D1", from.Date), ("@D2", to.Date), ("@LEI", "RON")];
+        /// <summary>The foreign-currency documents of the period, and their lines in PK order.</summary>
+        public static (List<THeader> Headers, List<TLine> Lines) Read<THeader, TLine>(
+            FbConnection conn, string headerTable, string lineTable, string id, DateTime from, DateTime to)
+            where THeader : new() where TLine : new()
+        {
+            (string, object)[] args = [("@D1", from.Date), ("@D2", to.Date), ("@LEI", "RON")];
+            return (SagaTransfer.Query<THeader>(conn,
+                    $"SELECT {SagaTransfer.Columns<THeader>()} FROM {headerTable} WHERE {Where} ORDER BY {id}", args),
+                SagaTransfer.Query<TLine>(conn,
+                    $"SELECT {SagaTransfer.Columns<TLine>("d.")} FROM {lineTable} d WHERE d.{id} IN " +
+                    $"(SELECT {id} FROM {headerTable} WHERE {Where}) ORDER BY d.{id}, d.PK", args));
+        }
     }
 
     public static class ExportIntrariValutaService
@@ -60,15 +72,8 @@ namespace RENRENOR.Services
             log($"Interval: {dateFrom:yyyy-MM-dd} - {dateTo:yyyy-MM-dd}");
 
             using var conn = FirebirdHelper.OpenEmbedded(sourceDb);
-            var args = ValutaFilter.Args(dateFrom, dateTo);
-            var model = new IntrariValutaExportModel
-            {
-                Headers = SagaTransfer.Query<IntrdHeaderModel>(conn,
-                    $"SELECT {SagaTransfer.Columns<IntrdHeaderModel>()} FROM INTRARI WHERE {ValutaFilter.Where} ORDER BY ID_INTRARE", args),
-                Details = SagaTransfer.Query<IntrdDetModel>(conn,
-                    $"SELECT {SagaTransfer.Columns<IntrdDetModel>("d.")} FROM INTR_DET d WHERE d.ID_INTRARE IN " +
-                    $"(SELECT ID_INTRARE FROM INTRARI WHERE {ValutaFilter.Where}) ORDER BY d.ID_INTRARE, d.PK", args)
-            };
+            var (headers, lines) = ValutaFilter.Read<IntrdHeaderModel, IntrdDetModel>(conn, "INTRARI", "INTR_DET", "ID_INTRARE", dateFrom, dateTo);
+            var model = new IntrariValutaExportModel { Headers = headers, Details = lines };
 
             log($"Documente: {model.Headers.Count}, poziții: {model.Details.Count}");
             // As the first exports: an empty period writes no zip.
@@ -103,15 +108,8 @@ namespace RENRENOR.Services
             log($"Interval: {dateFrom:yyyy-MM-dd} - {dateTo:yyyy-MM-dd}");
 
             using var conn = FirebirdHelper.OpenEmbedded(sourceDb);
-            var args = ValutaFilter.Args(dateFrom, dateTo);
-            var model = new IesiriValutaExportModel
-            {
-                Headers = SagaTransfer.Query<ExportValutaHeaderModel>(conn,
-                    $"SELECT {SagaTransfer.Columns<ExportValutaHeaderModel>()} FROM IESIRI WHERE {ValutaFilter.Where} ORDER BY ID_IESIRE", args),
-                Details = SagaTransfer.Query<ExportValutaDetModel>(conn,
-                    $"SELECT {SagaTransfer.Columns<ExportValutaDetModel>("d.")} FROM IES_DET d WHERE d.ID_IESIRE IN " +
-                    $"(SELECT ID_IESIRE FROM IESIRI WHERE {ValutaFilter.Where}) ORDER BY d.ID_IESIRE, d.PK", args)
-            };
+            var (headers, lines) = ValutaFilter.Read<ExportValutaHeaderModel, ExportValutaDetModel>(conn, "IESIRI", "IES_DET", "ID_IESIRE", dateFrom, dateTo);
+            var model = new IesiriValutaExportModel { Headers = headers, Details = lines };
 
             log($"Documente: {model.Headers.Count}, poziții: {model.Details.Count}");
             if (model.Headers.Count == 0) return;

@@ -8,6 +8,7 @@
 using System;
 using System.Collections.Generic;
 using FirebirdSql.Data.FirebirdClient;
+using RENRENOR.Services;
 using Saga.Manager.Data;
 
 namespace RENRENOR.Infrastructure.Reporting;
@@ -21,8 +22,8 @@ public static class ModuleCountService
         ("Iesiri", "IEȘIRI", "SELECT COUNT(*) FROM IESIRI WHERE DATA BETWEEN @D1 AND @D2", true),
         ("JurnalBanca", "JURNAL BANCĂ", "SELECT COUNT(*) FROM REGISTRU WHERE DATA BETWEEN @D1 AND @D2 AND (CONT_D STARTING WITH @BANCA OR CONT_C STARTING WITH @BANCA)", true),
         ("RegistruCasa", "REGISTRU CASĂ", "SELECT COUNT(*) FROM REGISTRU WHERE DATA BETWEEN @D1 AND @D2 AND (CONT_D STARTING WITH @CASA OR CONT_C STARTING WITH @CASA)", true),
-        ("IntrariValuta", "INTRĂRI VALUTĂ", "SELECT COUNT(*) FROM INTRARI WHERE DATA BETWEEN @D1 AND @D2 AND COALESCE(TRIM(COD_VALUTA), '') NOT IN ('', @LEI)", true),
-        ("IesiriValuta", "IEȘIRI VALUTĂ", "SELECT COUNT(*) FROM IESIRI WHERE DATA BETWEEN @D1 AND @D2 AND COALESCE(TRIM(COD_VALUTA), '') NOT IN ('', @LEI)", true),
+        ("IntrariValuta", "INTRĂRI VALUTĂ", "SELECT COUNT(*) FROM INTRARI WHERE " + ValutaFilter.Where, true),
+        ("IesiriValuta", "IEȘIRI VALUTĂ", "SELECT COUNT(*) FROM IESIRI WHERE " + ValutaFilter.Where, true),
         ("ProductieBonuri", "BONURI DE CONSUM", "SELECT COUNT(*) FROM BONURI WHERE \"DATA\" BETWEEN @D1 AND @D2", true),
         ("ProductiePredari", "PRODUCȚIE (PF)", "SELECT COUNT(DISTINCT ID) FROM PRED_DET WHERE \"DATA\" BETWEEN @D1 AND @D2", true),
         ("Furnizori", "FURNIZORI", "SELECT COUNT(*) FROM FURNIZORI", false),
