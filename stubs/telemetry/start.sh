@@ -1,13 +1,3 @@
 #!/usr/bin/env bash
-# Starts the telemetry stand-in (server.py beside this script) in the background on 127.0.0.1, port
-# ${TELEMETRY_STUB_PORT:-18473}, unless something already answers there; waits until it listens.
-set -euo pipefail
-cd "$(dirname "$0")"
-PORT="${TELEMETRY_STUB_PORT:-18473}"
-listening() { python3 -c "import socket,sys; socket.create_connection(('127.0.0.1', int(sys.argv[1])), 1)" "$PORT" 2>/dev/null; }
-listening && exit 0
-nohup python3 server.py "$PORT" "$@" > "${TMPDIR:-/tmp}/renrenor-telemetry-stub.log" 2>&1 &
-echo $! > "${TMPDIR:-/tmp}/renrenor-telemetry-stub.pid"
-for _ in $(seq 50); do listening && exit 0; sleep 0.1; done
-echo "telemetry stand-in did not start on port $PORT" >&2
-exit 1
+# Starts the telemetry stand-in (server.py beside this script) on 127.0.0.1, port ${TELEMETRY_STUB_PORT:-18473}.
+exec bash "$(dirname "$0")/../start-python.sh" telemetry server.py "${TELEMETRY_STUB_PORT:-18473}" "$@"

@@ -1,13 +1,3 @@
 #!/usr/bin/env bash
-# Starts the updates stand-in (server.py beside this script) in the background on 127.0.0.1, port
-# ${UPDATE_STUB_PORT:-18472}, unless something already answers there; waits until it listens.
-set -euo pipefail
-cd "$(dirname "$0")"
-PORT="${UPDATE_STUB_PORT:-18472}"
-listening() { python3 -c "import socket,sys; socket.create_connection(('127.0.0.1', int(sys.argv[1])), 1)" "$PORT" 2>/dev/null; }
-listening && exit 0
-nohup python3 server.py "$PORT" "$@" > "${TMPDIR:-/tmp}/renrenor-updates-stub.log" 2>&1 &
-echo $! > "${TMPDIR:-/tmp}/renrenor-updates-stub.pid"
-for _ in $(seq 50); do listening && exit 0; sleep 0.1; done
-echo "updates stand-in did not start on port $PORT" >&2
-exit 1
+# Starts the updates stand-in (server.py beside this script) on 127.0.0.1, port ${UPDATE_STUB_PORT:-18472}.
+exec bash "$(dirname "$0")/../start-python.sh" updates server.py "${UPDATE_STUB_PORT:-18472}" "$@"
