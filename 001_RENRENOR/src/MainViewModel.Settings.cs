@@ -23,6 +23,9 @@ public sealed partial class MainViewModel : INotifyPropertyChanged
     public bool SettingsMailSmtpUseSsl { get => _settingsMailSmtpUseSsl; set { _settingsMailSmtpUseSsl = value; OnPropertyChanged(); } }
     public string SettingsMailTestStatusText { get => _settingsMailTestStatusText; set { _settingsMailTestStatusText = value ?? ""; OnPropertyChanged(); } }
 
+    /// <summary>The days of each schedule interval that the Settings page offers, by BackupScheduleIntervalIndex.</summary>
+    private static readonly int[] BackupScheduleIntervalDays = [1, 7, 30];
+
     /// <summary>While the SMTP test runs its button is disabled.</summary>
     public bool IsMailTestBusy
     {
@@ -49,6 +52,7 @@ public sealed partial class MainViewModel : INotifyPropertyChanged
         _settingsModuleCloneEnabled = s.ModuleCloneEnabled;
         BackupScheduleEnabled = s.BackupScheduleEnabled;
         BackupScheduleScopeIndex = s.BackupScheduleScopeIndex;
+        BackupScheduleIntervalIndex = Math.Max(0, Array.IndexOf(BackupScheduleIntervalDays, s.BackupScheduleIntervalDays));
         BackupDestinationIndex = s.BackupDestinationIndex;
 
         SettingsVpsHost = s.VpsHost;
@@ -87,6 +91,7 @@ public sealed partial class MainViewModel : INotifyPropertyChanged
             s.ModuleCloneEnabled = SettingsModuleCloneEnabled;
             s.BackupScheduleEnabled = BackupScheduleEnabled;
             s.BackupScheduleScopeIndex = BackupScheduleScopeIndex;
+            s.BackupScheduleIntervalDays = BackupScheduleIntervalDays[Math.Clamp(BackupScheduleIntervalIndex, 0, BackupScheduleIntervalDays.Length - 1)];
             s.BackupDestinationIndex = BackupDestinationIndex;
 
             s.VpsHost = SettingsVpsHost.Trim();
@@ -107,6 +112,7 @@ public sealed partial class MainViewModel : INotifyPropertyChanged
 
             SettingsSagaRootPath = s.SagaRootPath;
             SagaRootPath = s.SagaRootPath;
+            UpdateBackupScheduleStatus();
             SettingsStatusText = "Setările au fost salvate.";
         }
         catch (Exception ex)

@@ -8,6 +8,7 @@ using RENRENOR.Infrastructure.Fiscal;
 using RENRENOR.Infrastructure.Licensing;
 using RENRENOR.Infrastructure.Portfolio;
 using RENRENOR.Infrastructure.Reporting;
+using RENRENOR.Infrastructure.Settings;
 using RENRENOR.Infrastructure.Updates;
 using Windows.Storage.Pickers;
 using Xunit;
@@ -148,14 +149,24 @@ public class ViewModelTests
     public async Task Saved_settings_become_the_working_root_and_load_in_the_next_window()
     {
         var root = SagaRoot("0001");
+        var lastRun = DateTime.UtcNow.AddDays(-1);
+        var saved = AppSettingsService.Load();
+        saved.LastScheduledBackupUtc = lastRun;
+        AppSettingsService.Save(saved);
         var vm = await NewViewModel();
 
-        await Act(() => { (vm.SettingsSagaRootPath, vm.SettingsMailSmtpHost) = (root + "/", " localhost "); vm.SaveSettingsCommand.Execute(null); });
+        await Act(() =>
+        {
+            (vm.SettingsSagaRootPath, vm.SettingsMailSmtpHost, vm.BackupScheduleEnabled, vm.BackupScheduleIntervalIndex) = (root + "/", " localhost ", true, 1);
+            vm.SaveSettingsCommand.Execute(null);
+        });
 
         Assert.Equal("Setările au fost salvate.", vm.SettingsStatusText);
         Assert.Equal("0001", Assert.Single(vm.Companies).Code);
+        var nextRunText = $"Programare activă · următorul backup: {lastRun.AddDays(7).ToLocalTime():dd.MM.yyyy HH:mm}";
+        Assert.Equal(nextRunText, vm.BackupScheduleStatusText);
         var next = await NewViewModel();
-        Assert.Equal((root, "localhost"), (next.SagaRootPath, next.SettingsMailSmtpHost));
+        Assert.Equal((root, "localhost", 1, nextRunText), (next.SagaRootPath, next.SettingsMailSmtpHost, next.BackupScheduleIntervalIndex, next.BackupScheduleStatusText));
     }
 
     [Fact]
