@@ -16,7 +16,6 @@ namespace Microsoft.UI.Xaml.Documents { }
 namespace Microsoft.UI.Xaml.Input { }
 namespace Microsoft.UI.Xaml.Navigation { }
 namespace Microsoft.UI.Xaml.Shapes { }
-namespace Microsoft.UI.Xaml.Controls { }
 namespace Microsoft.UI.Text { }
 namespace Microsoft.UI.Content { }
 
@@ -33,11 +32,19 @@ namespace Microsoft.UI.Xaml
     public enum Visibility { Visible, Collapsed }
     public enum HorizontalAlignment { Left, Right }
 
-    public class UIElement { }
+    public class UIElement
+    {
+        public Visibility Visibility { get; set; }
+        public XamlRoot? XamlRoot { get; set; }
+    }
     public class FrameworkElement : UIElement
     {
         public object? DataContext { get; set; }
+        public object? Tag { get; set; }
+        /// <summary>No markup is loaded here, so no element has a name to be found by.</summary>
+        public object? FindName(string name) => null;
     }
+    public sealed class XamlRoot { }
 
     public sealed class LaunchActivatedEventArgs { }
 
@@ -53,6 +60,49 @@ namespace Microsoft.UI.Xaml
     {
         public UIElement? Content { get; set; }
         public void Activate() { }
+    }
+}
+
+namespace Microsoft.UI.Xaml.Controls
+{
+    public class Panel : FrameworkElement
+    {
+        public IList<UIElement> Children { get; } = new List<UIElement>();
+    }
+
+    public sealed class NavigationViewSelectionChangedEventArgs(object? selectedItem)
+    {
+        public object? SelectedItem { get; } = selectedItem;
+    }
+
+    /// <summary>The navigation pane: selecting an item raises SelectionChanged, as the real one does.</summary>
+    public class NavigationView : FrameworkElement
+    {
+        private object? _selectedItem;
+        public IList<object> MenuItems { get; } = new List<object>();
+        public event global::Windows.Foundation.TypedEventHandler<NavigationView, NavigationViewSelectionChangedEventArgs>? SelectionChanged;
+        public object? SelectedItem
+        {
+            get => _selectedItem;
+            set { if (!Equals(_selectedItem, value)) { _selectedItem = value; SelectionChanged?.Invoke(this, new(value)); } }
+        }
+    }
+
+    public class PasswordBox : FrameworkElement
+    {
+        public string Password { get; set; } = "";
+    }
+
+    public enum ContentDialogResult { None, Primary, Secondary }
+
+    /// <summary>A dialog that is never shown: it answers as if closed (None).</summary>
+    public class ContentDialog : FrameworkElement
+    {
+        public object? Title { get; set; }
+        public object? Content { get; set; }
+        public string PrimaryButtonText { get; set; } = "";
+        public string CloseButtonText { get; set; } = "";
+        public Task<ContentDialogResult> ShowAsync() => Task.FromResult(ContentDialogResult.None);
     }
 }
 

@@ -2,6 +2,8 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Net.WebSockets;
 using System.Text.Json;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using FirebirdSql.Data.FirebirdClient;
 using RENRENOR.Infrastructure.Chat;
 using RENRENOR.Infrastructure.Fiscal;
@@ -324,18 +326,84 @@ public class ViewModelTests
     }
 
     [Fact]
-    public async Task The_update_check_offers_a_newer_version()
+    public async Task A_new_window_shows_a_newer_version_without_a_click_and_the_check_finds_it_again()
     {
         var feed = Temp("version.json");
         File.WriteAllText(feed, "{\"version\":\"9.1\",\"downloadUrl\":\"http://127.0.0.1/x.zip\"}");
         using var updates = new StubProcess("updates/server.py", feed);
         Environment.SetEnvironmentVariable(UpdateChecker.UpdateUrlVariable, updates.Url + "/version.json");
+        try
+        {
+            var vm = await NewViewModel();
+            await Act(() => { }, () => vm.UpdateAvailable);
+            Assert.Equal("9.1", vm.UpdateServerVersionText);
+
+            await Act(() => vm.CheckUpdatesCommand.Execute(null), () => !vm.UpdateBusy);
+
+            Assert.Equal("9.1", vm.UpdateServerVersionText);
+            Assert.True(await Ui(() => vm.OpenUpdateDownloadCommand.CanExecute(null)));
+        }
+        finally { Environment.SetEnvironmentVariable(UpdateChecker.UpdateUrlVariable, null); }
+    }
+
+    /// <summary>
+    /// MainWindow.xaml as the user reaches the jobs: each binding names a property of what it is
+    /// bound to (the view model or, inside an item template, the item of the list that shows it),
+    /// each converter it names is declared, and every command has a control, bound in the view or
+    /// on a card of the Export / Import pages.
+    /// </summary>
+    [Fact]
+    public async Task The_window_binds_existing_properties_and_gives_every_command_a_control()
+    {
         var vm = await NewViewModel();
+        var dir = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(dir, "001_RENRENOR"))) dir = Path.GetDirectoryName(dir)!;
+        var view = XDocument.Load(Path.Combine(dir, "001_RENRENOR", "src", "MainWindow.xaml"));
+        XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
+        var resources = view.Descendants().Where(e => e.Attribute(x + "Key") is not null).ToDictionary(e => e.Attribute(x + "Key")!.Value);
+        var boundOn = new Dictionary<Type, HashSet<string>>();
 
-        await Act(() => vm.CheckUpdatesCommand.Execute(null), () => !vm.UpdateBusy);
+        static string PathOf(string binding) => Regex.Match(binding, @"^\{Binding\s*([\w.]*)").Groups[1].Value;
+        static Type Resolve(Type type, string path)
+        {
+            foreach (var name in path.Split('.', StringSplitOptions.RemoveEmptyEntries))
+                type = (type.GetProperty(name) ?? throw new Xunit.Sdk.XunitException($"{type.Name} has no property {name} ({path})")).PropertyType;
+            return type;
+        }
+        static Type ItemType(Type list) => list.GetInterfaces().Append(list)
+            .First(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>)).GetGenericArguments()[0];
+        // The view model, or inside an item template the item type of each list that shows it.
+        IEnumerable<Type> Contexts(XElement element)
+        {
+            if (element.AncestorsAndSelf().FirstOrDefault(a => a.Name.LocalName == "DataTemplate") is not { } template)
+                return [typeof(MainViewModel)];
+            var lists = template.Attribute(x + "Key") is { } key
+                ? view.Descendants().Where(l => l.Attribute("ItemTemplate")?.Value == $"{{StaticResource {key.Value}}}")
+                : [template.Parent!.Parent!];
+            return lists.SelectMany(l => Contexts(l).Select(t => ItemType(Resolve(t, PathOf(l.Attribute("ItemsSource")!.Value))))).ToList();
+        }
 
-        Assert.Equal("9.1", vm.UpdateServerVersionText);
-        Assert.True(await Ui(() => vm.OpenUpdateDownloadCommand.CanExecute(null)));
+        foreach (var element in view.Descendants())
+            foreach (var binding in element.Attributes().Select(a => a.Value).Where(v => v.StartsWith("{Binding")))
+            {
+                var contexts = Contexts(element).ToList();
+                Assert.NotEmpty(contexts);
+                foreach (var type in contexts)
+                {
+                    Resolve(type, PathOf(binding));
+                    (boundOn.TryGetValue(type, out var paths) ? paths : boundOn[type] = []).Add(PathOf(binding));
+                }
+                if (Regex.Match(binding, @"Converter=\{StaticResource (\w+)\}") is { Success: true } converter)
+                    Assert.True(resources.TryGetValue(converter.Groups[1].Value, out var declared)
+                        && typeof(MainViewModel).Assembly.GetType("RENRENOR.Infrastructure." + declared.Name.LocalName) is { } type
+                        && typeof(Microsoft.UI.Xaml.Data.IValueConverter).IsAssignableFrom(type), converter.Groups[1].Value + " is not declared");
+            }
+
+        var onCards = vm.ExportOperations.Concat(vm.ImportOperations).Select(card => card.Command).ToList();
+        Assert.Contains("Command", boundOn[typeof(OperationCardItem)]);
+        Assert.Superset(new HashSet<string> { "ExportOperations", "ImportOperations" }, boundOn[typeof(MainViewModel)]);
+        foreach (var command in typeof(MainViewModel).GetProperties().Where(p => p.PropertyType == typeof(System.Windows.Input.ICommand)))
+            Assert.True(boundOn[typeof(MainViewModel)].Contains(command.Name) || onCards.Contains(command.GetValue(vm)), command.Name + " has no control in the window");
     }
 
     [Fact]

@@ -780,6 +780,14 @@ private Microsoft.UI.Xaml.Markup.IXamlType CreateXamlType(int typeIndex)
                 userType.SetIsReturnTypeStub();
                 xamlType = userType;
                 break;
+
+            case 90:// RENRENOR.DateTimeToDateTimeOffsetConverter
+                userType = new XamlUserType(this, typeName, type, GetXamlTypeByName("Object"));
+                userType.Activator = Activate_90_DateTimeToDateTimeOffsetConverter;
+                userType.StaticInitializer = StaticInitializer_90_DateTimeToDateTimeOffsetConverter;
+                userType.SetIsLocalType();
+                xamlType = userType;
+                break;
         }
         return xamlType;
     }

@@ -149,7 +149,7 @@ namespace RENRENOR.RENRENOR_XamlTypeInfo
 
         private void InitTypeTables()
         {
-            _typeNameTable = new string[90];
+            _typeNameTable = new string[91];
             _typeNameTable[0] = "Microsoft.UI.Xaml.Controls.XamlControlsResources";
             _typeNameTable[1] = "Microsoft.UI.Xaml.ResourceDictionary";
             _typeNameTable[2] = "Object";
@@ -240,8 +240,9 @@ namespace RENRENOR.RENRENOR_XamlTypeInfo
             _typeNameTable[87] = "RENRENOR.MainViewModel";
             _typeNameTable[88] = "Microsoft.UI.Xaml.Controls.TreeViewNode";
             _typeNameTable[89] = "System.Collections.Generic.IList`1<Microsoft.UI.Xaml.Controls.TreeViewNode>";
+            _typeNameTable[90] = "RENRENOR.Infrastructure.DateTimeToDateTimeOffsetConverter";
 
-            _typeTable = new global::System.Type[90];
+            _typeTable = new global::System.Type[91];
             _typeTable[0] = typeof(global::Microsoft.UI.Xaml.Controls.XamlControlsResources);
             _typeTable[1] = typeof(global::Microsoft.UI.Xaml.ResourceDictionary);
             _typeTable[2] = typeof(global::System.Object);
@@ -332,6 +333,7 @@ namespace RENRENOR.RENRENOR_XamlTypeInfo
             _typeTable[87] = typeof(global::RENRENOR.MainViewModel);
             _typeTable[88] = typeof(global::Microsoft.UI.Xaml.Controls.TreeViewNode);
             _typeTable[89] = typeof(global::System.Collections.Generic.IList<global::Microsoft.UI.Xaml.Controls.TreeViewNode>);
+            _typeTable[90] = typeof(global::RENRENOR.Infrastructure.DateTimeToDateTimeOffsetConverter);
         }
 
         private object Activate_0_XamlControlsResources() => new global::Microsoft.UI.Xaml.Controls.XamlControlsResources();
@@ -368,6 +370,7 @@ namespace RENRENOR.RENRENOR_XamlTypeInfo
         private object Activate_85_MainWindow() => new global::RENRENOR.MainWindow();
         private object Activate_87_MainViewModel() => new global::RENRENOR.MainViewModel();
         private object Activate_88_TreeViewNode() => new global::Microsoft.UI.Xaml.Controls.TreeViewNode();
+        private object Activate_90_DateTimeToDateTimeOffsetConverter() => new global::RENRENOR.Infrastructure.DateTimeToDateTimeOffsetConverter();
 
         // Static initializers for each type, used to ensure the target type's static constructor is run
         // as part of construction.
@@ -382,6 +385,7 @@ namespace RENRENOR.RENRENOR_XamlTypeInfo
         private void StaticInitializer_11_OpfvFieldBrushConverter() => global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::RENRENOR.Infrastructure.OpfvFieldBrushConverter).TypeHandle);
         private void StaticInitializer_12_OpfvTabBackgroundConverter() => global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::RENRENOR.Infrastructure.OpfvTabBackgroundConverter).TypeHandle);
         private void StaticInitializer_13_OpfvTabForegroundConverter() => global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::RENRENOR.Infrastructure.OpfvTabForegroundConverter).TypeHandle);
+        private void StaticInitializer_90_DateTimeToDateTimeOffsetConverter() => global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::RENRENOR.Infrastructure.DateTimeToDateTimeOffsetConverter).TypeHandle);
         private void StaticInitializer_15_NavigationView() => global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::Microsoft.UI.Xaml.Controls.NavigationView).TypeHandle);
         private void StaticInitializer_17_NavigationViewPaneDisplayMode() => global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::Microsoft.UI.Xaml.Controls.NavigationViewPaneDisplayMode).TypeHandle);
         private void StaticInitializer_18_Enum() => global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::System.Enum).TypeHandle);

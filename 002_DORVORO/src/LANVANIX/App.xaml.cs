@@ -13,7 +13,9 @@ public partial class App : Application
     public App()
     {
         // These steps run before InitializeComponent, and before OnLaunched creates the window.
-        // The runtime, branding and identity are in place before anything else starts.
+        // The data of the earlier product name is carried over first, before settings are read;
+        // then the runtime, branding and identity are in place before anything else starts.
+        LegacyDataMigration.Run();
         FirebirdEmbeddedRuntime.EnsureRuntime();
         AppBranding.Refresh();
         AppIdentity.Apply();
