@@ -100,10 +100,17 @@ public sealed partial class MainViewModel : INotifyPropertyChanged
             return;
         }
 
-        // PaymentOrderTwoPerPage is passed through to choose the page layout.
-        PaymentOrderPdfExporter.Export(file.Path, document, PaymentOrderTwoPerPage);
-        PaymentOrderStatusText = $"PDF exportat: {file.Path}";
-        AppToastService.ShowSuccess("PDF-ul a fost exportat.");
+        try
+        {
+            // PaymentOrderTwoPerPage is passed through to choose the page layout.
+            PaymentOrderPdfExporter.Export(file.Path, document, PaymentOrderTwoPerPage);
+            PaymentOrderStatusText = $"PDF exportat: {file.Path}";
+            AppToastService.ShowSuccess("PDF-ul a fost exportat.");
+        }
+        catch (Exception ex)
+        {
+            PaymentOrderStatusText = "Export PDF eșuat: " + ex.Message;
+        }
     }
     private async void PickBankStatementAsync()
     {

@@ -88,6 +88,24 @@ public class ImportExportTests
     }
 
     [Fact]
+    public void Import_SkipsAProductionVoucherThatWasRenumberedTheFirstTime()
+    {
+        var source = NewDb("PRODUCTIE");
+        var target = NewDb();
+        var zip = Path.Combine(Path.GetDirectoryName(source)!, "productie.zip");
+        using (var conn = Saga.Manager.Data.FirebirdHelper.OpenEmbedded(target))
+        using (var cmd = new FbCommand("INSERT INTO BONURI (ID, NR, DATA, GESTIUNE, VALOARE) VALUES (1, 'B1', '2024-03-15', '02', 10)", conn))
+            cmd.ExecuteNonQuery();
+
+        DORVORO.SAGA.Wpf.Services.ExportProductieService.ExportToZip(source, From, To, zip, _ => { });
+        RENRENOR.Legacy.Wpf.Services.ImportProductieService.ImportFromZip(target, zip, _ => { });
+        RENRENOR.Legacy.Wpf.Services.ImportProductieService.ImportFromZip(target, zip, _ => { });
+
+        Assert.Equal(["B1", "B1_____-01"], Dump(target, "SELECT NR FROM BONURI"));
+        Assert.Single(Dump(target, "SELECT ID FROM BON_DET"));
+    }
+
+    [Fact]
     public void Import_RefusesAZipOfAnotherEntity()
     {
         var source = NewDb("FURNIZORI");

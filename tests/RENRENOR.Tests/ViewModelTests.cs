@@ -241,6 +241,11 @@ public class ViewModelTests
         });
         Assert.StartsWith("Document salvat: OP nr.", vm.PaymentOrderStatusText);
 
+        using (File.Open(pdf, FileMode.Create, FileAccess.Write, FileShare.None)) // open in another program
+        {
+            FilePickerStandIn.Enqueue(pdf);
+            await Act(() => vm.ExportPaymentOrderPdfCommand.Execute(null), () => vm.PaymentOrderStatusText.StartsWith("Export PDF eșuat"));
+        }
         FilePickerStandIn.Enqueue(pdf);
         await Act(() => vm.ExportPaymentOrderPdfCommand.Execute(null), () => vm.PaymentOrderStatusText.StartsWith("PDF exportat"));
         Assert.StartsWith("%PDF", File.ReadAllText(pdf));

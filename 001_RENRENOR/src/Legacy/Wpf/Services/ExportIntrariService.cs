@@ -97,7 +97,7 @@ ORDER BY ID_INTRARE
 
                                 CONT_FUR = rd["CONT_FUR"]?.ToString() ?? "",
                                 TVAI = rd["TVAI"] == DBNull.Value ? (short)0 : Convert.ToInt16(rd["TVAI"]),
-                                VALIDAT = rd["VALIDAT"]?.ToString() ?? "N",
+                                VALIDAT = rd["VALIDAT"] == DBNull.Value ? "N" : rd["VALIDAT"].ToString() ?? "N",
 
                                 TIP = rd["TIP"]?.ToString() ?? "",
                                 AGENT = rd["AGENT"]?.ToString() ?? "",

@@ -224,8 +224,8 @@ VALUES
 
         /// <summary>
         /// Returns the trimmed, 10-character number if no header has it on the same date. Otherwise
-        /// it tries up to 99 suffixed candidates from an 8-character base, each cut back to 10
-        /// characters. As a last resort it takes the first 10 hex digits of a new GUID, which is
+        /// it tries up to 99 suffixed candidates of 10 characters from a 7-character base. As a
+        /// last resort it takes the first 10 hex digits of a new GUID, which is
         /// not checked against the table.
         /// </summary>
         private static string MakeUniqueNr(FbConnection conn, FbTransaction tx, string nrOrig, DateTime data)
@@ -236,9 +236,10 @@ VALUES
             if (!NrExists(conn, tx, nr, data))
                 return nr;
 
-            // The base is exactly 8 characters: longer numbers are cut and shorter ones padded
-            // with underscores, so "1234" becomes "1234____" and "ABCDEFGHIJ" becomes "ABCDEFGH".
-            string baseNr = nr.Length > 8 ? nr.Substring(0, 8) : nr.PadRight(8, '_');
+            // The base is exactly 7 characters, so the base, a hyphen and two digits fit in 10:
+            // longer numbers are cut and shorter ones padded with underscores, so "1234" becomes
+            // "1234___" and "ABCDEFGHIJ" becomes "ABCDEFG".
+            string baseNr = nr.Length > 7 ? nr.Substring(0, 7) : nr.PadRight(7, '_');
 
             for (int i = 1; i <= 99; i++)
             {
@@ -268,8 +269,10 @@ WHERE NR = @NR AND ""DATA"" = @DATA
         }
 
         /// <summary>
-        /// A header counts as present when a row shares its date, trimmed number, GESTIUNE and
-        /// exact VALOARE, with NULL columns compared as empty string or zero. ROWS 1 stops at the
+        /// A header counts as present when a row shares its date, GESTIUNE and exact VALOARE, and
+        /// either its number as stored (trimmed, cut to 10) or, for a header that was renumbered,
+        /// the EXPLICATIE that kept its source number, with NULL columns compared as empty string
+        /// or zero. ROWS 1 stops at the
         /// first hit, and an empty result gives null, which is reported as false.
         /// </summary>
         private static bool HeaderExists(FbConnection conn, FbTransaction tx, ProductieBonHeader header, DateTime data)
@@ -278,14 +281,15 @@ WHERE NR = @NR AND ""DATA"" = @DATA
 SELECT 1
 FROM BONURI
 WHERE ""DATA"" = @DATA
-  AND COALESCE(NR, '') = @NR
+  AND (COALESCE(NR, '') = @NR OR COALESCE(EXPLICATIE, '') = @EXPLICATIE)
   AND COALESCE(GESTIUNE, '') = @GESTIUNE
   AND COALESCE(VALOARE, 0) = @VALOARE
 ROWS 1
 ", conn, tx);
 
             cmd.Parameters.AddWithValue("@DATA", data);
-            cmd.Parameters.AddWithValue("@NR", (header.NR ?? "").Trim());
+            cmd.Parameters.AddWithValue("@NR", Trunc10(header.NR ?? ""));
+            cmd.Parameters.AddWithValue("@EXPLICATIE", Trunc48((header.EXPLICATIE ?? "") + " [IE]NR=" + header.NR));
             cmd.Parameters.AddWithValue("@GESTIUNE", header.GESTIUNE ?? "");
             cmd.Parameters.AddWithValue("@VALOARE", header.VALOARE);
 

@@ -78,7 +78,7 @@ ORDER BY ID_IESIRE
                         CONT_CLI = r["CONT_CLI"]?.ToString() ?? "",
                         TVAI = Convert.ToInt16(r["TVAI"]),
 
-                        VALIDAT = r["VALIDAT"]?.ToString() ?? "N",
+                        VALIDAT = r["VALIDAT"] == DBNull.Value ? "N" : r["VALIDAT"].ToString() ?? "N",
                         INF_SUPLM = r["INF_SUPLM"]?.ToString() ?? ""
                     });
                 }

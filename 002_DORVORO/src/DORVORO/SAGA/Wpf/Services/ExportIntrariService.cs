@@ -85,7 +85,7 @@ ORDER BY ID_INTRARE
                             TOTAL = r["TOTAL"] == DBNull.Value ? null : Convert.ToDecimal(r["TOTAL"]),
                             CONT_FUR = r["CONT_FUR"]?.ToString() ?? "",
                             TVAI = r["TVAI"] == DBNull.Value ? (short)0 : Convert.ToInt16(r["TVAI"]),
-                            VALIDAT = r["VALIDAT"]?.ToString() ?? "N",
+                            VALIDAT = r["VALIDAT"] == DBNull.Value ? "N" : r["VALIDAT"].ToString() ?? "N",
                             TIP = r["TIP"]?.ToString() ?? "",
                             AGENT = r["AGENT"]?.ToString() ?? "",
                             DEN_AGENT = r["DEN_AGENT"]?.ToString() ?? "",
