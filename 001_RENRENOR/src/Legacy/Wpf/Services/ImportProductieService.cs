@@ -31,6 +31,12 @@ namespace RENRENOR.Legacy.Wpf.Services
         };
 
         /// <summary>
+        /// Put after EXPLICATIE with the source number when the stored number differs from it;
+        /// HeaderExists looks for the same text to find such a header again.
+        /// </summary>
+        private const string SourceNrMarker = " [IE]NR=";
+
+        /// <summary>
         /// Both paths are checked before any work starts, and each missing or blank one throws
         /// FileNotFoundException. log is called without a null check, so callers must supply it.
         /// </summary>
@@ -100,7 +106,7 @@ namespace RENRENOR.Legacy.Wpf.Services
                     // EXPLICATIE "Bon" with NR "5" renumbered gives "Bon [IE]NR=5".
                     if (!string.IsNullOrWhiteSpace(b.NR) && nr != b.NR)
                     {
-                        string suffix = " [IE]NR=" + b.NR;
+                        string suffix = SourceNrMarker + b.NR;
                         // header e VARCHAR(48)
                         expl = Trunc48(expl + suffix);
                     }
@@ -225,8 +231,8 @@ VALUES
         /// <summary>
         /// Returns the trimmed, 10-character number if no header has it on the same date. Otherwise
         /// it tries up to 99 suffixed candidates of 10 characters from a 7-character base. As a
-        /// last resort it takes the first 10 hex digits of a new GUID, which is
-        /// not checked against the table.
+        /// last resort it takes the first 10 hex digits of a new GUID, which is not checked against
+        /// the table.
         /// </summary>
         private static string MakeUniqueNr(FbConnection conn, FbTransaction tx, string nrOrig, DateTime data)
         {
@@ -272,8 +278,8 @@ WHERE NR = @NR AND ""DATA"" = @DATA
         /// A header counts as present when a row shares its date, GESTIUNE and exact VALOARE, and
         /// either its number as stored (trimmed, cut to 10) or, for a header that was renumbered,
         /// the EXPLICATIE that kept its source number, with NULL columns compared as empty string
-        /// or zero. ROWS 1 stops at the
-        /// first hit, and an empty result gives null, which is reported as false.
+        /// or zero. ROWS 1 stops at the first hit, and an empty result gives null, which is
+        /// reported as false.
         /// </summary>
         private static bool HeaderExists(FbConnection conn, FbTransaction tx, ProductieBonHeader header, DateTime data)
         {
@@ -289,7 +295,7 @@ ROWS 1
 
             cmd.Parameters.AddWithValue("@DATA", data);
             cmd.Parameters.AddWithValue("@NR", Trunc10(header.NR ?? ""));
-            cmd.Parameters.AddWithValue("@EXPLICATIE", Trunc48((header.EXPLICATIE ?? "") + " [IE]NR=" + header.NR));
+            cmd.Parameters.AddWithValue("@EXPLICATIE", Trunc48((header.EXPLICATIE ?? "") + SourceNrMarker + header.NR));
             cmd.Parameters.AddWithValue("@GESTIUNE", header.GESTIUNE ?? "");
             cmd.Parameters.AddWithValue("@VALOARE", header.VALOARE);
 
