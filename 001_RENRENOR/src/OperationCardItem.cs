@@ -1,8 +1,7 @@
 /*
- * Holds two data shapes for the checklist view. OperationCardItem is a bindable card: only
- * IsVisible and CountText can change after construction, and each raises PropertyChanged only when
- * its value actually differs, so bound controls refresh. ArticolRow is a plain property bag for
- * one stock article row, with no change notification.
+ * OperationCardItem is a bindable card of the import/export pages: only IsVisible and CountText
+ * can change after construction, and each raises PropertyChanged only when its value actually
+ * differs, so bound controls refresh.
  */
 using System.Net.Sockets;
 using System.Text.Json;
@@ -76,21 +75,4 @@ namespace RENRENOR;
         /// </summary>
         private void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
             => PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
-    }
-
-    /// <summary>
-    /// Auto-properties without notification, so editing a row that is already bound does not
-    /// refresh the UI; string fields default to empty rather than null.
-    /// </summary>
-    public sealed class ArticolRow
-    {
-        public string COD { get; set; } = "";
-        public string DENUMIRE { get; set; } = "";
-        public string UM { get; set; } = "";
-        public string DEN_TIP { get; set; } = "";
-        public string TIP { get; set; } = "";
-        public decimal TVA { get; set; }
-        public decimal STOC { get; set; }
-        public decimal PRET_VANZ { get; set; }
-        public decimal PRET_V_TVA { get; set; }
     }

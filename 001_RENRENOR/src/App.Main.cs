@@ -1,5 +1,5 @@
 /*
- * Application object; its constructor and startup are in 002_DORVORO/src/LANVANIX/App.xaml.cs.
+ * Application object; its constructor and startup are in 002_DORVORO/src/App.xaml.cs.
  * What the XAML compiler would generate is written here: Main, loading App.xaml and the type
  * information of RENRENOR_XamlTypeInfo for the markup.
  */
