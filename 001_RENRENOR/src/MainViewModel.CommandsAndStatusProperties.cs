@@ -218,8 +218,8 @@ public sealed partial class MainViewModel : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// In the shown code this is written only by the ProgressValue setter, which keeps the percent
-    /// text in step with the progress value.
+    /// Written only by the ProgressValue setter, which keeps the percent text in step with the
+    /// progress value.
     /// </summary>
     public string ProgressText
     {

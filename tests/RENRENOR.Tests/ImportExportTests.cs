@@ -35,7 +35,7 @@ public class ImportExportTests
         ["INTRARI"] = (RENRENOR.Legacy.Wpf.Services.ExportIntrariService.ExportToZip, ImportIntrariService.ImportFromZip,
             [H<IntrareHeader>("INTRARI", "ID_INTRARE"), L<IntrareDet>("INTR_DET", "INTRARI", "ID_INTRARE", "NR_INTRARE")]),
         ["INTRARI_VALUTA"] = (ExportIntrariValutaService.ExportToZip, ImportIntrariValutaService.ImportFromZip,
-            [H<IntrdHeaderModel>("INTRARI", "ID_INTRARE"), L<IntrdDetModel>("INTR_DET", "INTRARI", "ID_INTRARE", "NR_INTRARE", "PK")]),
+            [H<IntrariValutaHeaderModel>("INTRARI", "ID_INTRARE"), L<IntrariValutaDetModel>("INTR_DET", "INTRARI", "ID_INTRARE", "NR_INTRARE", "PK")]),
         ["IESIRI_VALUTA"] = (ExportIesiriValutaService.ExportToZip, ImportIesiriValutaService.ImportFromZip,
             [H<ExportValutaHeaderModel>("IESIRI", "ID_IESIRE"), L<ExportValutaDetModel>("IES_DET", "IESIRI", "ID_IESIRE", "NR_IESIRE")]),
         ["PRODUCTIE"] = (DORVORO.SAGA.Wpf.Services.ExportProductieService.ExportToZip, RENRENOR.Legacy.Wpf.Services.ImportProductieService.ImportFromZip,

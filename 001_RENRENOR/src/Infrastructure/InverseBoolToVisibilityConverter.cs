@@ -12,8 +12,7 @@ namespace RENRENOR.Infrastructure
     {
         public object Convert(object value, Type targetType, object parameter, string language)
         {
-            var true_ = value is bool b && b;
-            return true_ ? Visibility.Collapsed : Visibility.Visible;
+            return value is bool b && b ? Visibility.Collapsed : Visibility.Visible;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, string language)

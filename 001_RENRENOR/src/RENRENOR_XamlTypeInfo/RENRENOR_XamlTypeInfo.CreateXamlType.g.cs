@@ -37,7 +37,7 @@ private Microsoft.UI.Xaml.Markup.IXamlType CreateXamlType(int typeIndex)
                 xamlType = new XamlSystemBaseType(typeName, type);
                 break;
             
-            case 4:// RENRENOR.BoolToStatusBrushConverter
+            case 4:// RENRENOR.Infrastructure.BoolToStatusBrushConverter
                 userType = new XamlUserType(this, typeName, type, GetXamlTypeByName("Object"));
                 userType.Activator = Activate_4_BoolToStatusBrushConverter;
                 userType.StaticInitializer = StaticInitializer_4_BoolToStatusBrushConverter;
@@ -46,7 +46,7 @@ private Microsoft.UI.Xaml.Markup.IXamlType CreateXamlType(int typeIndex)
                 break;
             
             
-            case 5:// RENRENOR.BoolToStatusForegroundConverter
+            case 5:// RENRENOR.Infrastructure.BoolToStatusForegroundConverter
                 userType = new XamlUserType(this, typeName, type, GetXamlTypeByName("Object"));
                 userType.Activator = Activate_5_BoolToStatusForegroundConverter;
                 userType.StaticInitializer = StaticInitializer_5_BoolToStatusForegroundConverter;
@@ -54,7 +54,7 @@ private Microsoft.UI.Xaml.Markup.IXamlType CreateXamlType(int typeIndex)
                 xamlType = userType;
                 break;
             
-            case 6:// RENRENOR.BoolToVisibilityConverter
+            case 6:// RENRENOR.Infrastructure.BoolToVisibilityConverter
                 userType = new XamlUserType(this, typeName, type, GetXamlTypeByName("Object"));
                 userType.Activator = Activate_6_BoolToVisibilityConverter;
                 userType.StaticInitializer = StaticInitializer_6_BoolToVisibilityConverter;
@@ -62,7 +62,7 @@ private Microsoft.UI.Xaml.Markup.IXamlType CreateXamlType(int typeIndex)
                 xamlType = userType;
                 break;
             
-            case 7:// RENRENOR.InverseBoolToVisibilityConverter
+            case 7:// RENRENOR.Infrastructure.InverseBoolToVisibilityConverter
                 userType = new XamlUserType(this, typeName, type, GetXamlTypeByName("Object"));
                 userType.Activator = Activate_7_InverseBoolToVisibilityConverter;
                 userType.StaticInitializer = StaticInitializer_7_InverseBoolToVisibilityConverter;
@@ -70,7 +70,7 @@ private Microsoft.UI.Xaml.Markup.IXamlType CreateXamlType(int typeIndex)
                 xamlType = userType;
                 break;
             
-            case 8:// RENRENOR.BoolToConnectedBrushConverter
+            case 8:// RENRENOR.Infrastructure.BoolToConnectedBrushConverter
                 userType = new XamlUserType(this, typeName, type, GetXamlTypeByName("Object"));
                 userType.Activator = Activate_8_BoolToConnectedBrushConverter;
                 userType.StaticInitializer = StaticInitializer_8_BoolToConnectedBrushConverter;
@@ -78,7 +78,7 @@ private Microsoft.UI.Xaml.Markup.IXamlType CreateXamlType(int typeIndex)
                 xamlType = userType;
                 break;
             
-            case 9:// RENRENOR.BoolToHorizontalAlignmentConverter
+            case 9:// RENRENOR.Infrastructure.BoolToHorizontalAlignmentConverter
                 userType = new XamlUserType(this, typeName, type, GetXamlTypeByName("Object"));
                 userType.Activator = Activate_9_BoolToHorizontalAlignmentConverter;
                 userType.StaticInitializer = StaticInitializer_9_BoolToHorizontalAlignmentConverter;
@@ -86,7 +86,7 @@ private Microsoft.UI.Xaml.Markup.IXamlType CreateXamlType(int typeIndex)
                 xamlType = userType;
                 break;
             
-            case 10:// RENRENOR.ChatBubbleBrushConverter
+            case 10:// RENRENOR.Infrastructure.ChatBubbleBrushConverter
                 userType = new XamlUserType(this, typeName, type, GetXamlTypeByName("Object"));
                 userType.Activator = Activate_10_ChatBubbleBrushConverter;
                 userType.StaticInitializer = StaticInitializer_10_ChatBubbleBrushConverter;
@@ -94,7 +94,7 @@ private Microsoft.UI.Xaml.Markup.IXamlType CreateXamlType(int typeIndex)
                 xamlType = userType;
                 break;
             
-            case 11:// RENRENOR.OpfvFieldBrushConverter
+            case 11:// RENRENOR.Infrastructure.OpfvFieldBrushConverter
                 userType = new XamlUserType(this, typeName, type, GetXamlTypeByName("Object"));
                 userType.Activator = Activate_11_OpfvFieldBrushConverter;
                 userType.StaticInitializer = StaticInitializer_11_OpfvFieldBrushConverter;
@@ -102,7 +102,7 @@ private Microsoft.UI.Xaml.Markup.IXamlType CreateXamlType(int typeIndex)
                 xamlType = userType;
                 break;
             
-            case 12:// RENRENOR.OpfvTabBackgroundConverter
+            case 12:// RENRENOR.Infrastructure.OpfvTabBackgroundConverter
                 userType = new XamlUserType(this, typeName, type, GetXamlTypeByName("Object"));
                 userType.Activator = Activate_12_OpfvTabBackgroundConverter;
                 userType.StaticInitializer = StaticInitializer_12_OpfvTabBackgroundConverter;
@@ -110,7 +110,7 @@ private Microsoft.UI.Xaml.Markup.IXamlType CreateXamlType(int typeIndex)
                 xamlType = userType;
                 break;
             
-            case 13:// RENRENOR.OpfvTabForegroundConverter
+            case 13:// RENRENOR.Infrastructure.OpfvTabForegroundConverter
                 userType = new XamlUserType(this, typeName, type, GetXamlTypeByName("Object"));
                 userType.Activator = Activate_13_OpfvTabForegroundConverter;
                 userType.StaticInitializer = StaticInitializer_13_OpfvTabForegroundConverter;
@@ -781,7 +781,7 @@ private Microsoft.UI.Xaml.Markup.IXamlType CreateXamlType(int typeIndex)
                 xamlType = userType;
                 break;
 
-            case 90:// RENRENOR.DateTimeToDateTimeOffsetConverter
+            case 90:// RENRENOR.Infrastructure.DateTimeToDateTimeOffsetConverter
                 userType = new XamlUserType(this, typeName, type, GetXamlTypeByName("Object"));
                 userType.Activator = Activate_90_DateTimeToDateTimeOffsetConverter;
                 userType.StaticInitializer = StaticInitializer_90_DateTimeToDateTimeOffsetConverter;

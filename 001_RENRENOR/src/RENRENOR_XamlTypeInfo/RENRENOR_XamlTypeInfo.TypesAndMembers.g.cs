@@ -13,7 +13,7 @@ namespace RENRENOR.RENRENOR_XamlTypeInfo
     using IXamlMember = global::Microsoft.UI.Xaml.Markup.IXamlMember;
     using IXamlMetadataProvider = global::Microsoft.UI.Xaml.Markup.IXamlMetadataProvider;
     using IXamlType = global::Microsoft.UI.Xaml.Markup.IXamlType;
-    using RunClass = global::System.Runtime.CompilerServices.RuntimeHelpers;
+    using RuntimeHelpers = global::System.Runtime.CompilerServices.RuntimeHelpers;
     using Controls = global::Microsoft.UI.Xaml.Controls;
 
     internal partial class XamlTypeInfoProvider
@@ -75,41 +75,41 @@ namespace RENRENOR.RENRENOR_XamlTypeInfo
             return xamlMember;
         }
 
-        private void StaticInitializer_44_InfoBadgeTemplateSettings() => RunClass.RunClassConstructor(typeof(Controls.InfoBadgeTemplateSettings).TypeHandle);
-        private void StaticInitializer_45_InfoBar() => RunClass.RunClassConstructor(typeof(Controls.InfoBar).TypeHandle);
-        private void StaticInitializer_46_InfoBarSeverity() => RunClass.RunClassConstructor(typeof(Controls.InfoBarSeverity).TypeHandle);
-        private void StaticInitializer_48_ICommand() => RunClass.RunClassConstructor(typeof(global::System.Windows.Input.ICommand).TypeHandle);
-        private void StaticInitializer_49_InfoBarTemplateSettings() => RunClass.RunClassConstructor(typeof(Controls.InfoBarTemplateSettings).TypeHandle);
-        private void StaticInitializer_50_ProgressBar() => RunClass.RunClassConstructor(typeof(Controls.ProgressBar).TypeHandle);
-        private void StaticInitializer_52_ProgressBarTemplateSettings() => RunClass.RunClassConstructor(typeof(Controls.ProgressBarTemplateSettings).TypeHandle);
-        private void StaticInitializer_53_TabView() => RunClass.RunClassConstructor(typeof(Controls.TabView).TypeHandle);
-        private void StaticInitializer_54_TabViewWidthMode() => RunClass.RunClassConstructor(typeof(Controls.TabViewWidthMode).TypeHandle);
-        private void StaticInitializer_55_TabViewCloseButtonOverlayMode() => RunClass.RunClassConstructor(typeof(Controls.TabViewCloseButtonOverlayMode).TypeHandle);
-        private void StaticInitializer_56_TabViewItem() => RunClass.RunClassConstructor(typeof(Controls.TabViewItem).TypeHandle);
-        private void StaticInitializer_58_TabViewItemTemplateSettings() => RunClass.RunClassConstructor(typeof(Controls.TabViewItemTemplateSettings).TypeHandle);
-        private void StaticInitializer_59_NumberBox() => RunClass.RunClassConstructor(typeof(Controls.NumberBox).TypeHandle);
-        private void StaticInitializer_60_NumberBoxSpinButtonPlacementMode() => RunClass.RunClassConstructor(typeof(Controls.NumberBoxSpinButtonPlacementMode).TypeHandle);
-        private void StaticInitializer_61_INumberFormatter2() => RunClass.RunClassConstructor(typeof(global::Windows.Globalization.NumberFormatting.INumberFormatter2).TypeHandle);
-        private void StaticInitializer_65_NumberBoxValidationMode() => RunClass.RunClassConstructor(typeof(Controls.NumberBoxValidationMode).TypeHandle);
-        private void StaticInitializer_66_ProgressRing() => RunClass.RunClassConstructor(typeof(Controls.ProgressRing).TypeHandle);
-        private void StaticInitializer_67_ProgressRingTemplateSettings() => RunClass.RunClassConstructor(typeof(Controls.ProgressRingTemplateSettings).TypeHandle);
-        private void StaticInitializer_68_ItemsRepeater() => RunClass.RunClassConstructor(typeof(Controls.ItemsRepeater).TypeHandle);
-        private void StaticInitializer_70_Layout() => RunClass.RunClassConstructor(typeof(Controls.Layout).TypeHandle);
-        private void StaticInitializer_72_ItemCollectionTransitionProvider() => RunClass.RunClassConstructor(typeof(Controls.ItemCollectionTransitionProvider).TypeHandle);
-        private void StaticInitializer_73_ItemsSourceView() => RunClass.RunClassConstructor(typeof(Controls.ItemsSourceView).TypeHandle);
-        private void StaticInitializer_74_UniformGridLayout() => RunClass.RunClassConstructor(typeof(Controls.UniformGridLayout).TypeHandle);
-        private void StaticInitializer_75_VirtualizingLayout() => RunClass.RunClassConstructor(typeof(Controls.VirtualizingLayout).TypeHandle);
-        private void StaticInitializer_77_UniformGridLayoutItemsStretch() => RunClass.RunClassConstructor(typeof(Controls.UniformGridLayoutItemsStretch).TypeHandle);
-        private void StaticInitializer_78_UniformGridLayoutItemsJustification() => RunClass.RunClassConstructor(typeof(Controls.UniformGridLayoutItemsJustification).TypeHandle);
-        private void StaticInitializer_79_IndexBasedLayoutOrientation() => RunClass.RunClassConstructor(typeof(Controls.IndexBasedLayoutOrientation).TypeHandle);
-        private void StaticInitializer_80_MenuBar() => RunClass.RunClassConstructor(typeof(Controls.MenuBar).TypeHandle);
-        private void StaticInitializer_81_IList() => RunClass.RunClassConstructor(typeof(global::System.Collections.Generic.IList<Controls.MenuBarItem>).TypeHandle);
-        private void StaticInitializer_82_MenuBarItem() => RunClass.RunClassConstructor(typeof(Controls.MenuBarItem).TypeHandle);
-        private void StaticInitializer_83_IList() => RunClass.RunClassConstructor(typeof(global::System.Collections.Generic.IList<Controls.MenuFlyoutItemBase>).TypeHandle);
-        private void StaticInitializer_85_MainWindow() => RunClass.RunClassConstructor(typeof(global::RENRENOR.MainWindow).TypeHandle);
-        private void StaticInitializer_87_MainViewModel() => RunClass.RunClassConstructor(typeof(global::RENRENOR.MainViewModel).TypeHandle);
-        private void StaticInitializer_88_TreeViewNode() => RunClass.RunClassConstructor(typeof(Controls.TreeViewNode).TypeHandle);
-        private void StaticInitializer_89_IList() => RunClass.RunClassConstructor(typeof(global::System.Collections.Generic.IList<Controls.TreeViewNode>).TypeHandle);
+        private void StaticInitializer_44_InfoBadgeTemplateSettings() => RuntimeHelpers.RunClassConstructor(typeof(Controls.InfoBadgeTemplateSettings).TypeHandle);
+        private void StaticInitializer_45_InfoBar() => RuntimeHelpers.RunClassConstructor(typeof(Controls.InfoBar).TypeHandle);
+        private void StaticInitializer_46_InfoBarSeverity() => RuntimeHelpers.RunClassConstructor(typeof(Controls.InfoBarSeverity).TypeHandle);
+        private void StaticInitializer_48_ICommand() => RuntimeHelpers.RunClassConstructor(typeof(global::System.Windows.Input.ICommand).TypeHandle);
+        private void StaticInitializer_49_InfoBarTemplateSettings() => RuntimeHelpers.RunClassConstructor(typeof(Controls.InfoBarTemplateSettings).TypeHandle);
+        private void StaticInitializer_50_ProgressBar() => RuntimeHelpers.RunClassConstructor(typeof(Controls.ProgressBar).TypeHandle);
+        private void StaticInitializer_52_ProgressBarTemplateSettings() => RuntimeHelpers.RunClassConstructor(typeof(Controls.ProgressBarTemplateSettings).TypeHandle);
+        private void StaticInitializer_53_TabView() => RuntimeHelpers.RunClassConstructor(typeof(Controls.TabView).TypeHandle);
+        private void StaticInitializer_54_TabViewWidthMode() => RuntimeHelpers.RunClassConstructor(typeof(Controls.TabViewWidthMode).TypeHandle);
+        private void StaticInitializer_55_TabViewCloseButtonOverlayMode() => RuntimeHelpers.RunClassConstructor(typeof(Controls.TabViewCloseButtonOverlayMode).TypeHandle);
+        private void StaticInitializer_56_TabViewItem() => RuntimeHelpers.RunClassConstructor(typeof(Controls.TabViewItem).TypeHandle);
+        private void StaticInitializer_58_TabViewItemTemplateSettings() => RuntimeHelpers.RunClassConstructor(typeof(Controls.TabViewItemTemplateSettings).TypeHandle);
+        private void StaticInitializer_59_NumberBox() => RuntimeHelpers.RunClassConstructor(typeof(Controls.NumberBox).TypeHandle);
+        private void StaticInitializer_60_NumberBoxSpinButtonPlacementMode() => RuntimeHelpers.RunClassConstructor(typeof(Controls.NumberBoxSpinButtonPlacementMode).TypeHandle);
+        private void StaticInitializer_61_INumberFormatter2() => RuntimeHelpers.RunClassConstructor(typeof(global::Windows.Globalization.NumberFormatting.INumberFormatter2).TypeHandle);
+        private void StaticInitializer_65_NumberBoxValidationMode() => RuntimeHelpers.RunClassConstructor(typeof(Controls.NumberBoxValidationMode).TypeHandle);
+        private void StaticInitializer_66_ProgressRing() => RuntimeHelpers.RunClassConstructor(typeof(Controls.ProgressRing).TypeHandle);
+        private void StaticInitializer_67_ProgressRingTemplateSettings() => RuntimeHelpers.RunClassConstructor(typeof(Controls.ProgressRingTemplateSettings).TypeHandle);
+        private void StaticInitializer_68_ItemsRepeater() => RuntimeHelpers.RunClassConstructor(typeof(Controls.ItemsRepeater).TypeHandle);
+        private void StaticInitializer_70_Layout() => RuntimeHelpers.RunClassConstructor(typeof(Controls.Layout).TypeHandle);
+        private void StaticInitializer_72_ItemCollectionTransitionProvider() => RuntimeHelpers.RunClassConstructor(typeof(Controls.ItemCollectionTransitionProvider).TypeHandle);
+        private void StaticInitializer_73_ItemsSourceView() => RuntimeHelpers.RunClassConstructor(typeof(Controls.ItemsSourceView).TypeHandle);
+        private void StaticInitializer_74_UniformGridLayout() => RuntimeHelpers.RunClassConstructor(typeof(Controls.UniformGridLayout).TypeHandle);
+        private void StaticInitializer_75_VirtualizingLayout() => RuntimeHelpers.RunClassConstructor(typeof(Controls.VirtualizingLayout).TypeHandle);
+        private void StaticInitializer_77_UniformGridLayoutItemsStretch() => RuntimeHelpers.RunClassConstructor(typeof(Controls.UniformGridLayoutItemsStretch).TypeHandle);
+        private void StaticInitializer_78_UniformGridLayoutItemsJustification() => RuntimeHelpers.RunClassConstructor(typeof(Controls.UniformGridLayoutItemsJustification).TypeHandle);
+        private void StaticInitializer_79_IndexBasedLayoutOrientation() => RuntimeHelpers.RunClassConstructor(typeof(Controls.IndexBasedLayoutOrientation).TypeHandle);
+        private void StaticInitializer_80_MenuBar() => RuntimeHelpers.RunClassConstructor(typeof(Controls.MenuBar).TypeHandle);
+        private void StaticInitializer_81_IList() => RuntimeHelpers.RunClassConstructor(typeof(global::System.Collections.Generic.IList<Controls.MenuBarItem>).TypeHandle);
+        private void StaticInitializer_82_MenuBarItem() => RuntimeHelpers.RunClassConstructor(typeof(Controls.MenuBarItem).TypeHandle);
+        private void StaticInitializer_83_IList() => RuntimeHelpers.RunClassConstructor(typeof(global::System.Collections.Generic.IList<Controls.MenuFlyoutItemBase>).TypeHandle);
+        private void StaticInitializer_85_MainWindow() => RuntimeHelpers.RunClassConstructor(typeof(global::RENRENOR.MainWindow).TypeHandle);
+        private void StaticInitializer_87_MainViewModel() => RuntimeHelpers.RunClassConstructor(typeof(global::RENRENOR.MainViewModel).TypeHandle);
+        private void StaticInitializer_88_TreeViewNode() => RuntimeHelpers.RunClassConstructor(typeof(Controls.TreeViewNode).TypeHandle);
+        private void StaticInitializer_89_IList() => RuntimeHelpers.RunClassConstructor(typeof(global::System.Collections.Generic.IList<Controls.TreeViewNode>).TypeHandle);
 
         private void VectorAdd_23_IList(object instance, object item)
             => ((global::System.Collections.Generic.ICollection<object>)instance).Add(item);

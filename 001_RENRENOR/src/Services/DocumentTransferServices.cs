@@ -72,11 +72,11 @@ namespace RENRENOR.Services
             log($"Interval: {dateFrom:yyyy-MM-dd} - {dateTo:yyyy-MM-dd}");
 
             using var conn = FirebirdHelper.OpenEmbedded(sourceDb);
-            var (headers, lines) = ValutaFilter.Read<IntrdHeaderModel, IntrdDetModel>(conn, "INTRARI", "INTR_DET", "ID_INTRARE", dateFrom, dateTo);
+            var (headers, lines) = ValutaFilter.Read<IntrariValutaHeaderModel, IntrariValutaDetModel>(conn, "INTRARI", "INTR_DET", "ID_INTRARE", dateFrom, dateTo);
             var model = new IntrariValutaExportModel { Headers = headers, Details = lines };
 
             log($"Documente: {model.Headers.Count}, poziții: {model.Details.Count}");
-            // As the first exports: an empty period writes no zip.
+            // As the Legacy.Wpf exports: an empty period writes no zip.
             if (model.Headers.Count == 0) return;
 
             SagaTransfer.WriteZip(zipPath, "INTRARI_VALUTA", sourceDb, dateFrom, dateTo,

@@ -1,5 +1,5 @@
 /*
- * Plumbing shared by the import/export services written beside the first ones: the zip with
+ * Plumbing shared by the import/export services of the Services namespace: the zip with
  * manifest.json (ExportManifest) and one indented JSON entry per list, the check that an archive
  * holds the export an import expects, and the mapping between the rows of a SAGA table and a DTO
  * whose property names are the column names. Column names come from the DTO's properties and are
@@ -23,7 +23,7 @@ namespace RENRENOR.Services
         private static readonly JsonSerializerOptions WriteOpts = new() { WriteIndented = true };
         private static readonly JsonSerializerOptions ReadOpts = new() { PropertyNameCaseInsensitive = true };
 
-        /// <summary>The same argument checks as the first export services.</summary>
+        /// <summary>The same argument checks as the Legacy.Wpf export services.</summary>
         public static void CheckExport(string sourceDb, string zipPath)
         {
             if (string.IsNullOrWhiteSpace(sourceDb) || !File.Exists(sourceDb))
@@ -34,7 +34,7 @@ namespace RENRENOR.Services
 
         /// <summary>
         /// Writes manifest.json then each entry; TotalCount is the count of the first entry, as in
-        /// the first services. An earlier file at zipPath is replaced.
+        /// the Legacy.Wpf services. An earlier file at zipPath is replaced.
         /// </summary>
         public static void WriteZip(string zipPath, string exportType, string sourceDb, DateTime? from, DateTime? to,
             params (string Entry, object Data, int Count)[] entries)
@@ -105,7 +105,7 @@ namespace RENRENOR.Services
 
         /// <summary>
         /// Runs the query and fills one DTO per row by column name (exact, then ignoring case). A NULL
-        /// text becomes "", as in the first export services; other NULLs leave the default.
+        /// text becomes "", as in the Legacy.Wpf export services; other NULLs leave the default.
         /// </summary>
         public static List<T> Query<T>(FbConnection conn, string sql, params (string Name, object Value)[] args) where T : new()
         {
@@ -179,7 +179,7 @@ namespace RENRENOR.Services
 
         /// <summary>
         /// Runs work in one transaction on the target database; any failure rolls it all back and is
-        /// rethrown, as in the first import services.
+        /// rethrown, as in ImportProductieService.
         /// </summary>
         public static void InTransaction(string targetDb, Action<FbConnection, FbTransaction> work)
         {

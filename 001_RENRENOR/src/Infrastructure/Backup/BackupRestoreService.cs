@@ -255,7 +255,7 @@ public static class BackupRestoreService
             }
 
             // If this move fails, the live path is empty and the .bak file exists, which is the
-            // case TestRollbackLive's condition restores.
+            // case TryRollbackLive's condition restores.
             File.Move(tempFile, liveDbPath);
             result.DestinationPath = liveDbPath;
             result.Success = true;

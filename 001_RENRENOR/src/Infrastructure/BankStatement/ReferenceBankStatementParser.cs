@@ -25,7 +25,7 @@ public static class ReferenceBankStatementParser
     private const string AmountPattern = @"-?(?:\d{1,3}(?:\.\d{3})+,\d{2}|\d{1,3}(?:,\d{3})+\.\d{2}|\d+[.,]\d{2})";
     private static readonly Regex WholeAmount = new("^" + AmountPattern + "$");
     private static readonly Regex WholeDate = new("^" + DatePattern + "$");
-    private const RegexOptions I = RegexOptions.IgnoreCase;
+    private const RegexOptions IgnoreCase = RegexOptions.IgnoreCase;
 
     /// <summary>Codul băncii din IBAN (poziția 5–8) pentru extrasele care nu își scriu numele.</summary>
     private static readonly Dictionary<string, string> BankCodes = new()
@@ -49,8 +49,8 @@ public static class ReferenceBankStatementParser
             {
                 var lines = GroupLines(page.GetWords());
                 var pageText = string.Join("\n", lines.Select(l => l.Text));
-                var contract = Regex.Match(pageText, @"\bcontract\w*\s*(?:nr\.?)?\s*:?\s*([A-Z0-9/.-]*\d[A-Z0-9/.-]*)", I);
-                if (Regex.IsMatch(pageText, @"linie\s+de\s+credit", I) && contract.Success)
+                var contract = Regex.Match(pageText, @"\bcontract\w*\s*(?:nr\.?)?\s*:?\s*([A-Z0-9/.-]*\d[A-Z0-9/.-]*)", IgnoreCase);
+                if (Regex.IsMatch(pageText, @"linie\s+de\s+credit", IgnoreCase) && contract.Success)
                 {
                     var key = contract.Groups[1].Value;
                     if (!credits.TryGetValue(key, out var section))
@@ -106,7 +106,7 @@ public static class ReferenceBankStatementParser
         double descriptionLeft = 0;
         foreach (var line in lines)
         {
-            var heads = line.Words.Where(w => Regex.IsMatch(Plain(w.Text), "^(debit|credit|sold)$", I)).ToList();
+            var heads = line.Words.Where(w => Regex.IsMatch(Plain(w.Text), "^(debit|credit|sold)$", IgnoreCase)).ToList();
             if (heads.Any(w => Plain(w.Text).Equals("debit", StringComparison.OrdinalIgnoreCase))
                 && heads.Any(w => Plain(w.Text).Equals("credit", StringComparison.OrdinalIgnoreCase)))
             {
@@ -119,13 +119,13 @@ public static class ReferenceBankStatementParser
             var first = line.Words[0].Text;
             if (WholeDate.IsMatch(first) && TryDate(first, out var date) && amounts.Count > 0)
             {
-                var text = line.Words.Skip(1).Where(w => !amounts.Contains(w) && !WholeDate.IsMatch(w.Text)).ToList();
-                current = new BankStatementLine { Date = date, Description = string.Join(" ", text.Select(w => w.Text)) };
-                descriptionLeft = text.Count > 0 ? text[0].BoundingBox.Left : line.Words[0].BoundingBox.Right;
+                var descriptionWords = line.Words.Skip(1).Where(w => !amounts.Contains(w) && !WholeDate.IsMatch(w.Text)).ToList();
+                current = new BankStatementLine { Date = date, Description = string.Join(" ", descriptionWords.Select(w => w.Text)) };
+                descriptionLeft = descriptionWords.Count > 0 ? descriptionWords[0].BoundingBox.Left : line.Words[0].BoundingBox.Right;
                 (current.Debit, current.Credit) = Split(amounts, columns);
                 target.Add(current);
             }
-            else if (totals != null && amounts.Count > 0 && Regex.IsMatch(line.Text, @"^(total|rulaj)", I))
+            else if (totals != null && amounts.Count > 0 && Regex.IsMatch(line.Text, @"^(total|rulaj)", IgnoreCase))
             {
                 (var debit, var credit) = Split(amounts, columns);
                 totals.PdfTotalDebit = debit;
@@ -164,20 +164,20 @@ public static class ReferenceBankStatementParser
         var bankLabel = Label(text, "banca");
         if (bankLabel.Length > 0) r.BankName = bankLabel;
         r.AccountOwner = Label(text, "titular|client");
-        var number = Regex.Match(text, @"extras\w*\s+(?:de\s+cont\s+)?nr\.?\s*:?\s*(\S+)(?:\s+din\s+(" + DatePattern + "))?", I);
+        var number = Regex.Match(text, @"extras\w*\s+(?:de\s+cont\s+)?nr\.?\s*:?\s*(\S+)(?:\s+din\s+(" + DatePattern + "))?", IgnoreCase);
         if (number.Success)
         {
             r.StatementNumber = number.Groups[1].Value;
             if (TryDate(number.Groups[2].Value, out var d)) r.StatementDate = d;
         }
-        var period = Regex.Match(text, @"perioad\w*\s*:?\s*(?:de\s+la\s+)?(" + DatePattern + @")\s*(?:-|–|pana\s+la|la)\s*(" + DatePattern + ")", I);
+        var period = Regex.Match(text, @"perioad\w*\s*:?\s*(?:de\s+la\s+)?(" + DatePattern + @")\s*(?:-|–|pana\s+la|la)\s*(" + DatePattern + ")", IgnoreCase);
         if (period.Success && TryDate(period.Groups[1].Value, out var s) && TryDate(period.Groups[2].Value, out var e))
         {
             r.StatementStart = s;
             r.StatementEnd = e;
         }
         r.StatementDate ??= r.StatementEnd;
-        var currency = Regex.Match(text, @"(?:moneda|valuta)\s*:?\s*([A-Z]{3})\b", I);
+        var currency = Regex.Match(text, @"(?:moneda|valuta)\s*:?\s*([A-Z]{3})\b", IgnoreCase);
         if (currency.Success) r.Currency = currency.Groups[1].Value.ToUpperInvariant();
         r.OpeningBalance = LabelledAmount(text, @"sold\s+(?:anterior|initial|precedent)");
         r.ClosingBalancePdf = LabelledAmount(text, @"sold\s+final");
@@ -186,7 +186,7 @@ public static class ReferenceBankStatementParser
     private static BankCreditLineStatement ReadCreditHeader(string text, string contract)
     {
         var type = Label(text, @"tip\s+credit");
-        var currency = Regex.Match(text, @"(?:moneda|valuta)\s*:?\s*([A-Z]{3})\b", I);
+        var currency = Regex.Match(text, @"(?:moneda|valuta)\s*:?\s*([A-Z]{3})\b", IgnoreCase);
         return new BankCreditLineStatement
         {
             ContractNumber = contract,
@@ -201,19 +201,19 @@ public static class ReferenceBankStatementParser
     /// <summary>The rest of the first line that starts with the label followed by a colon.</summary>
     private static string Label(string text, string label)
     {
-        var m = Regex.Match(text, @"^\s*(?:" + label + @")\s*:\s*([^\n]+)", I | RegexOptions.Multiline);
+        var m = Regex.Match(text, @"^\s*(?:" + label + @")\s*:\s*([^\n]+)", IgnoreCase | RegexOptions.Multiline);
         return m.Success ? m.Groups[1].Value.Trim() : "";
     }
 
     private static decimal? LabelledAmount(string text, string label)
     {
-        var m = Regex.Match(text, "(?:" + label + @")[^\n]*?(?<![\d.,])(" + AmountPattern + @")(?![.,]?\d)", I);
+        var m = Regex.Match(text, "(?:" + label + @")[^\n]*?(?<![\d.,])(" + AmountPattern + @")(?![.,]?\d)", IgnoreCase);
         return m.Success ? ToDecimal(m.Groups[1].Value) : null;
     }
 
     private static DateTime? LabelledDate(string text, string label)
     {
-        var m = Regex.Match(text, "(?:" + label + @")\s*:?\s*(" + DatePattern + ")", I);
+        var m = Regex.Match(text, "(?:" + label + @")\s*:?\s*(" + DatePattern + ")", IgnoreCase);
         return m.Success && TryDate(m.Groups[1].Value, out var d) ? d : null;
     }
 

@@ -49,7 +49,7 @@ public static class UpdateChecker
 
         var json = await Http.GetStringAsync(url).ConfigureAwait(false);
         var info = JsonSerializer.Deserialize<UpdateInfo>(json);
-        if (info == null || !System.Version.TryParse(info.Version?.Trim(), out var published))
+        if (info == null || !Version.TryParse(info.Version?.Trim(), out var published))
             throw new InvalidDataException("Fișierul de versiune de pe server nu este valid.");
 
         return published > CurrentVersion ? info : null;

@@ -83,17 +83,17 @@ ORDER BY ID_INTRARE
                                 NR_INTRARE = rd["NR_INTRARE"]?.ToString() ?? "",
                                 NR_NIR = rd["NR_NIR"]?.ToString() ?? "",
                                 DATA = docDate,
-                                SCADENT = rd["SCADENT"] == DBNull.Value ? (DateTime?)null : Convert.ToDateTime(rd["SCADENT"]),
+                                SCADENT = rd["SCADENT"] == DBNull.Value ? null : Convert.ToDateTime(rd["SCADENT"]),
 
                                 COD = rd["COD"]?.ToString() ?? "",
                                 DENUMIRE = rd["DENUMIRE"]?.ToString() ?? "",
 
-                                NEACHITAT = rd["NEACHITAT"] == DBNull.Value ? (decimal?)null : Convert.ToDecimal(rd["NEACHITAT"]),
+                                NEACHITAT = rd["NEACHITAT"] == DBNull.Value ? null : Convert.ToDecimal(rd["NEACHITAT"]),
 
-                                BAZA_TVA = rd["BAZA_TVA"] == DBNull.Value ? (decimal?)null : Convert.ToDecimal(rd["BAZA_TVA"]),
-                                TRANSP_LEI = rd["TRANSP_LEI"] == DBNull.Value ? (decimal?)null : Convert.ToDecimal(rd["TRANSP_LEI"]),
-                                TVA = rd["TVA"] == DBNull.Value ? (decimal?)null : Convert.ToDecimal(rd["TVA"]),
-                                TOTAL = rd["TOTAL"] == DBNull.Value ? (decimal?)null : Convert.ToDecimal(rd["TOTAL"]),
+                                BAZA_TVA = rd["BAZA_TVA"] == DBNull.Value ? null : Convert.ToDecimal(rd["BAZA_TVA"]),
+                                TRANSP_LEI = rd["TRANSP_LEI"] == DBNull.Value ? null : Convert.ToDecimal(rd["TRANSP_LEI"]),
+                                TVA = rd["TVA"] == DBNull.Value ? null : Convert.ToDecimal(rd["TVA"]),
+                                TOTAL = rd["TOTAL"] == DBNull.Value ? null : Convert.ToDecimal(rd["TOTAL"]),
 
                                 CONT_FUR = rd["CONT_FUR"]?.ToString() ?? "",
                                 TVAI = rd["TVAI"] == DBNull.Value ? (short)0 : Convert.ToInt16(rd["TVAI"]),
@@ -102,7 +102,7 @@ ORDER BY ID_INTRARE
                                 TIP = rd["TIP"]?.ToString() ?? "",
                                 AGENT = rd["AGENT"]?.ToString() ?? "",
                                 DEN_AGENT = rd["DEN_AGENT"]?.ToString() ?? "",
-                                DATA_DOC = rd["DATA_DOC"] == DBNull.Value ? (DateTime?)null : Convert.ToDateTime(rd["DATA_DOC"]),
+                                DATA_DOC = rd["DATA_DOC"] == DBNull.Value ? null : Convert.ToDateTime(rd["DATA_DOC"]),
 
                                 INF_SUPLM = rd["INF_SUPLM"]?.ToString() ?? "",
                                 RECIPISA = rd["RECIPISA"]?.ToString() ?? "",

@@ -13,7 +13,7 @@ namespace RENRENOR.Legacy.Wpf.Models.IntrariValuta;
 /// ID_INTRARE is the only non-nullable field here and is the key that detail rows refer to. Every
 /// other value, including dates and amounts, may be absent.
 /// </summary>
-public sealed class IntrdHeaderModel
+public sealed class IntrariValutaHeaderModel
 {
     public long ID_INTRARE { get; set; }
     public string? NR_NIR { get; set; }
@@ -71,7 +71,7 @@ public sealed class IntrdHeaderModel
 /// Detail rows mirror the header's nullable style. An absent amount stays null rather than zero, so
 /// code summing these fields must decide how to treat null.
 /// </summary>
-public sealed class IntrdDetModel
+public sealed class IntrariValutaDetModel
 {
     /// <summary>
     /// PK is nullable, so rows without one keep null rather than 0.
@@ -148,6 +148,6 @@ public sealed class IntrdDetModel
 /// </summary>
 public sealed class IntrariValutaExportModel
 {
-    public List<IntrdHeaderModel> Headers { get; set; } = new();
-    public List<IntrdDetModel> Details { get; set; } = new();
+    public List<IntrariValutaHeaderModel> Headers { get; set; } = new();
+    public List<IntrariValutaDetModel> Details { get; set; } = new();
 }

@@ -78,7 +78,7 @@ ORDER BY ID
                         ID       = Convert.ToInt64(rd["ID"]),
                         NR       = rd["NR"]?.ToString() ?? "",
                         DATA     = rd["DATA"] == DBNull.Value
-                                    ? (DateTime?)null
+                                    ? null
                                     : Convert.ToDateTime(rd["DATA"]),
                         GESTIUNE = rd["GESTIUNE"]?.ToString() ?? "",
                         DEN_GEST = rd["DEN_GEST"]?.ToString() ?? "",
@@ -143,9 +143,9 @@ ORDER BY d.ID, d.PK
                         dets.Add(new ProductieBonDet
                         {
                             ID        = Convert.ToInt64(rd["ID"]),
-                            ID_U      = rd["ID_U"] == DBNull.Value ? (long?)null : Convert.ToInt64(rd["ID_U"]),
+                            ID_U      = rd["ID_U"] == DBNull.Value ? null : Convert.ToInt64(rd["ID_U"]),
                             VALIDAT   = rd["VALIDAT"]?.ToString() ?? "",
-                            DATA      = rd["DATA"] == DBNull.Value ? (DateTime?)null : Convert.ToDateTime(rd["DATA"]),
+                            DATA      = rd["DATA"] == DBNull.Value ? null : Convert.ToDateTime(rd["DATA"]),
                             GESTIUNE  = rd["GESTIUNE"]?.ToString() ?? "",
                             DEN_GEST  = rd["DEN_GEST"]?.ToString() ?? "",
                             COD       = rd["COD"]?.ToString() ?? "",
