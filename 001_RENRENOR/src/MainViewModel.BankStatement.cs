@@ -506,7 +506,7 @@ private void RefreshBankStatementTotalsUi()
             BankStatementTotalsStatusText = BankStatementMapper.BuildTotalsStatus(d, selectedDebit, selectedCredit);
 
             var bad = !d.ValidationPassed;
-            var noteMismatch = d.HasPdfTotals &&
+            var pdfTotalsMismatch = d.HasPdfTotals &&
                                (d.PdfTotalDebit.HasValue && !BankStatementParseResult.MoneyClose(d.PdfTotalDebit.Value, selectedDebit) ||
                                 d.PdfTotalCredit.HasValue && !BankStatementParseResult.MoneyClose(d.PdfTotalCredit.Value, selectedCredit));
             // Totals are expected to differ from the PDF when only part of the statement is
@@ -514,7 +514,7 @@ private void RefreshBankStatementTotalsUi()
             var countMismatch = selectedCount != totalCount;
             // && binds tighter than ||. With 10 of 10 lines selected and a PDF debit of 500.00
             // against 499.00 selected, the flag is set. With 9 of 10 selected it is not.
-            bad = bad || noteMismatch && !countMismatch;
+            bad = bad || pdfTotalsMismatch && !countMismatch;
             // A closing balance that was read from the PDF but does not match the calculated one
             // always sets the flag.
             if (d.ClosingBalancePdf.HasValue && !d.ClosingBalanceMatch) bad = true;
@@ -553,7 +553,7 @@ private async void ImportBankStatementAsync()
                 IsBankStatementBusy = true;
                 SetWorking("Import extras bancă");
                 var rows = _pendingBankStatementRows;
-                await Task.Run(() => RENRENOR.Services.ImportJurnalBancaService.ImportFromRows(
+                await Task.Run(() => ImportJurnalBancaService.ImportFromRows(
                     db, rows!, BankStatementLog)).ConfigureAwait(true);
                 SetDone("Import extras bancă", null);
                 BankStatementLog("Import extras OK în REGISTRU.");

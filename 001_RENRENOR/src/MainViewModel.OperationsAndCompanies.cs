@@ -107,7 +107,7 @@ public sealed partial class MainViewModel : INotifyPropertyChanged
     /// Turns a check result into the update panel texts. A null info is treated as "up to date",
     /// and the installed version shown is the fixed text "1.8".
     /// </summary>
-    private void ApplyUpdateCheckResult(RENRENOR.Infrastructure.Updates.UpdateInfo? info, bool fromManual)
+    private void ApplyUpdateCheckResult(UpdateInfo? info, bool fromManual)
     {
         if (info == null)
         {
@@ -141,7 +141,7 @@ public sealed partial class MainViewModel : INotifyPropertyChanged
     private void OpenPendingUpdateDownload()
     {
         var url = _pendingUpdate?.DownloadUrl ?? "https://downloads.example/suport";
-        RENRENOR.Infrastructure.Updates.UpdateChecker.OpenDownload(url);
+        UpdateChecker.OpenDownload(url);
     }
 
     /// <summary>

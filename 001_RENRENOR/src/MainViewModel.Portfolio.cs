@@ -45,8 +45,8 @@ public sealed partial class MainViewModel
         // The backup list refresh also rebuilds the alerts from the new rows.
         RefreshBackupStatusList();
         var cuis = BackupCompanies.Select(r => r.CodFiscal).Where(c => !string.IsNullOrWhiteSpace(c)).ToList();
-        if (_backupAnafScanRunning || cuis.Count == 0) return;
-        _backupAnafScanRunning = true;
+        if (_portfolioAnafScanRunning || cuis.Count == 0) return;
+        _portfolioAnafScanRunning = true;
         PortfolioSummaryText = $"Se verifică la ANAF {cuis.Count} coduri fiscale…";
         try
         {
@@ -59,7 +59,7 @@ public sealed partial class MainViewModel
         }
         finally
         {
-            _backupAnafScanRunning = false;
+            _portfolioAnafScanRunning = false;
         }
         RefreshPortfolioAlerts();
         // One toast a session for the fiscal alerts; the page and its badge show the rest.
@@ -85,10 +85,10 @@ public sealed partial class MainViewModel
         PortfolioAnafCountText = Count(PortfolioAlertKind.Anaf);
         PortfolioEFacturaCountText = Count(PortfolioAlertKind.EFactura);
         PortfolioBackupCountText = Count(PortfolioAlertKind.Backup);
-        var companies = alerts.Select(a => a.CompanyName).Distinct().Count();
+        var companiesWithAlerts = alerts.Select(a => a.CompanyName).Distinct().Count();
         PortfolioSummaryText = BackupCompanies.Count == 0 ? "—"
             : alerts.Count == 0 ? $"{BackupCompanies.Count} firme fără alerte (prag backup: {BackupStaleDaysValue} zile)."
-            : $"{companies} din {BackupCompanies.Count} firme cu alerte (prag backup: {BackupStaleDaysValue} zile).";
+            : $"{companiesWithAlerts} din {BackupCompanies.Count} firme cu alerte (prag backup: {BackupStaleDaysValue} zile).";
         PortfolioHasAlerts = alerts.Count > 0;
         PortfolioAlertsEmpty = alerts.Count == 0;
         OnPropertyChanged(nameof(PortfolioAlertCount));

@@ -101,7 +101,7 @@ public sealed partial class MainViewModel : INotifyPropertyChanged
     private bool _isMailTestBusy;
     private bool _isPaymentOrderEmailBusy;
     private BackupSchedulerService? _backupScheduler;
-    private bool _backupAnafScanRunning;
+    private bool _portfolioAnafScanRunning;
     private bool _portfolioFiscalToastShown;
     private bool _portfolioHasAlerts;
     private bool _isCloneBusy;
