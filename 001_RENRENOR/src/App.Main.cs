@@ -3,22 +3,7 @@
  * What the XAML compiler would generate is written here: Main, loading App.xaml and the type
  * information of RENRENOR_XamlTypeInfo for the markup.
  */
-using System.Net.Sockets;
-using System.Text.Json;
 using Microsoft.UI.Xaml;
-using Microsoft.UI.Xaml.Controls;
-using Microsoft.UI.Xaml.Documents;
-using Microsoft.UI.Xaml.Input;
-using Microsoft.UI.Xaml.Media;
-using Microsoft.UI.Xaml.Media.Imaging;
-using Microsoft.UI.Xaml.Navigation;
-using Microsoft.UI.Xaml.Shapes;
-using RENRENOR.Core;
-using Windows.ApplicationModel;
-using Windows.ApplicationModel.Activation;
-using Windows.Foundation;
-using Windows.Foundation.Collections;
-using Windows.UI.Core;
 
 namespace RENRENOR
 {

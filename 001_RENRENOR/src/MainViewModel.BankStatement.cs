@@ -20,7 +20,6 @@ using RENRENOR.Infrastructure.Licensing;
 using RENRENOR.Infrastructure.Notifications;
 using RENRENOR.Infrastructure.PaymentOrders;
 using RENRENOR.Services;
-using Microsoft.UI.Dispatching;
 
 namespace RENRENOR
 {

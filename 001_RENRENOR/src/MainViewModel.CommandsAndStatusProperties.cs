@@ -13,13 +13,10 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Runtime.CompilerServices;
-using System.Runtime.Versioning;
 using System.Windows.Input;
 using RENRENOR.Infrastructure;
 using RENRENOR.Infrastructure.Backup;
 using RENRENOR.Infrastructure.Chat;
-using RENRENOR.Infrastructure.Updates;
 
 namespace RENRENOR;
 

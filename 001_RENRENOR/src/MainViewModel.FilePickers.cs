@@ -6,27 +6,16 @@
  * needed, and applied to the view model. Two helpers return a chosen ZIP path for opening or
  * saving.
  */
-using CommunityToolkit.Mvvm.ComponentModel;
-using CommunityToolkit.Mvvm.Input;
-using RENRENOR.Core;
 using RENRENOR.Infrastructure.BankStatement;
 using RENRENOR.Infrastructure.Notifications;
 using RENRENOR.Infrastructure.PaymentOrders;
-using FirebirdSql.Data.FirebirdClient;
 using Saga.Manager.Data;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
-using System.Runtime.Versioning;
 using System.Net.Http;
-using System.Net.WebSockets;
 using System.Threading.Tasks;
-using Microsoft.UI.Dispatching;
-using Windows.ApplicationModel.DataTransfer;
-using Windows.Storage;
-using Windows.Devices.Bluetooth.Advertisement;
-using Windows.Devices.Sms;
 using Windows.Storage.Pickers;
 
 namespace RENRENOR;

@@ -13,23 +13,16 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
-using System.Net.WebSockets;
-using System.Runtime.Versioning;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using RENRENOR.Infrastructure;
 using RENRENOR.Infrastructure.Chat;
-using RENRENOR.Infrastructure.Licensing;
 using RENRENOR.Infrastructure.Notifications;
 using RENRENOR.Infrastructure.Updates;
 using RENRENOR.Infrastructure.Reporting;
-using RENRENOR;
 using RENRENOR.Services;
 using RENRENOR.Core;
 using Saga.Manager.Data;
-using Microsoft.UI.Content;
-using Microsoft.UI.Dispatching;
-using FirebirdSql.Data.FirebirdClient;
 
 namespace RENRENOR;
 

@@ -12,23 +12,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Net.Http;
-using System.Runtime.InteropServices.WindowsRuntime;
-using System.Runtime.Versioning;
-using System.Security.Cryptography;
-using System.Text.Json;
-using System.Text.Json.Nodes;
-using System.Xml.Linq;
 using RENRENOR.Infrastructure;
 using RENRENOR.Infrastructure.PaymentOrders;
-using FirebirdSql.Data.FirebirdClient;
-using Microsoft.UI.Dispatching;
-using Microsoft.UI.Text;
-using Microsoft.UI.Xaml;
-using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
-using Microsoft.Win32.SafeHandles;
-using ZXing;
-using ZXing.QrCode;
 
 namespace RENRENOR;
 

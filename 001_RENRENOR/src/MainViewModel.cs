@@ -8,16 +8,12 @@
  * and bank accounts, invalidating the clone preview, or remapping a parsed bank statement.
  */
 using Microsoft.UI.Xaml.Media;
-using System.Buffers.Binary;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
-using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
-using System.IO.Compression;
 using System.Runtime.InteropServices;
 using System.Runtime.Versioning;
-using System.Text.Json;
 using System.Windows.Input;
 using RENRENOR.Core;
 using RENRENOR.Infrastructure;
@@ -30,17 +26,6 @@ using RENRENOR.Infrastructure.PaymentOrders;
 using RENRENOR.Infrastructure.Portfolio;
 using RENRENOR.Infrastructure.Reporting;
 using RENRENOR.Infrastructure.Updates;
-using Microsoft.UI;
-using Microsoft.UI.Xaml;
-using Microsoft.UI.Xaml.Controls;
-using Renci.SshNet;
-using Renci.SshNet.Common;
-using UglyToad.PdfPig;
-using Windows.ApplicationModel.DataTransfer;
-using Windows.Storage;
-using Windows.Storage.Pickers;
-using ZXing;
-using ZXing.Common;
 
 namespace RENRENOR;
 

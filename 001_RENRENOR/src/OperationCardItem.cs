@@ -3,23 +3,6 @@
  * can change after construction, and each raises PropertyChanged only when its value actually
  * differs, so bound controls refresh.
  */
-using System.Net.Sockets;
-using System.Text.Json;
-using Microsoft.UI.Xaml;
-using Microsoft.UI.Xaml.Controls;
-using Microsoft.UI.Xaml.Documents;
-using Microsoft.UI.Xaml.Input;
-using Microsoft.UI.Xaml.Media;
-using Microsoft.UI.Xaml.Media.Imaging;
-using Microsoft.UI.Xaml.Navigation;
-using Microsoft.UI.Xaml.Shapes;
-using RENRENOR.Core;
-using FirebirdSql.Data.FirebirdClient;
-using Renci.SshNet;
-using Renci.SshNet.Sftp;
-using UglyToad.PdfPig;
-using Windows.Foundation;
-using Windows.Foundation.Collections;
 
 namespace RENRENOR;
 

@@ -9,12 +9,10 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Data.Common;
 using System.IO;
 using System.IO.Compression;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using RENRENOR.Legacy.Wpf.Services;
 using FirebirdSql.Data.FirebirdClient;
 
 namespace RENRENOR.Services

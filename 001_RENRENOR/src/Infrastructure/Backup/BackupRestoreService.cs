@@ -15,7 +15,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Threading;
-using RENRENOR.Legacy.Wpf.Services;
 using Saga.Manager.Data;
 
 namespace RENRENOR.Infrastructure.Backup;

@@ -14,10 +14,6 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Text.Json;
-using System.Text.Json.Serialization;
-using RENRENOR.Legacy.Wpf.Services;
-using FirebirdSql.Data.FirebirdClient;
 
 namespace RENRENOR.Infrastructure.BankStatement;
 

@@ -1,5 +1,4 @@
 using FirebirdSql.Data.FirebirdClient;
-using DORVORO.SAGA.Wpf.Models;
 using RENRENOR.Legacy.Wpf.Models;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Text.Json;
 using FirebirdSql.Data.FirebirdClient;
-using DORVORO.SAGA.Wpf.Models;
 using RENRENOR.Legacy.Wpf.Models;
 
 namespace DORVORO.SAGA.Wpf.Services

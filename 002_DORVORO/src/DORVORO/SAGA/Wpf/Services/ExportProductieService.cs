@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Common;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text.Json;
 using FirebirdSql.Data.FirebirdClient;
-using DORVORO.SAGA.Wpf.Models;
 using RENRENOR.Legacy.Wpf.Models;
 
 namespace DORVORO.SAGA.Wpf.Services
